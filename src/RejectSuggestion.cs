@@ -1,0 +1,35 @@
+namespace Telbeno.Zalsatia.TaskPane
+{
+    using Telbeno.Zalsatia.TaskPane.ViewModels;
+    using System;
+    using System.Windows.Input;
+
+    /// <summary>
+    /// Rejects only the current suggestion. The pane always enables this command, because
+    /// CanExecute always returns true.
+    /// </summary>
+    public class RejectSuggestion :ICommand
+    {
+        NavigationViewModel navigationViewModel;
+
+        public RejectSuggestion(NavigationViewModel navigationViewModel)
+        {
+            this.navigationViewModel = navigationViewModel;
+        }
+        public bool CanExecute(object parameter)
+        {
+            return true;
+        }
+
+        public event EventHandler CanExecuteChanged;
+
+        public void Execute(object parameter)
+        {
+            // Actions to perform when the button is clicked
+            WRManager.Current.RakeSetDocumentSelectionEntry(this.navigationViewModel.doc.Application);
+            // The selection entry is set on the application first, so Reject only runs after that
+            // call has finished.
+            WRManager.Current.Reject(this.navigationViewModel.doc.Application.ActiveDocument);
+        }
+    }
+}

@@ -1,0 +1,219 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using Telbeno.Zalsatia.TaskPane.ViewModels;
+using Telbeno.Zalsatia.Diagnostics.Service;
+using Telbeno.Zalsatia.Diagnostics.Service.Instrumentation.Entities;
+using Telbeno.Zalsatia.Helper;
+using Telbeno.ZALSATIA.Manager;
+using Telbeno.Zalsatia.Manager.Instrumentation.Entities;
+using System.Windows.Data;
+using Telbeno.Zalsatia.TaskPane.Helpers;
+using Telbeno.Zalsatia.Logger;
+using Telbeno.Zalsatia.Common;
+
+namespace Telbeno.Zalsatia.TaskPane.Views
+{
+    /// <summary>
+    /// Interaction logic for QuotationView.xaml
+    /// </summary>
+    public partial class QuotationView : UserControl
+    {
+        
+
+        QuotationViewModel _viewModel;
+        
+     public QuotationView()
+        {
+            try
+            {
+                InitializeComponent();
+
+                // The view model comes from the XAML DataContext; SetDocument reads it again,
+                // since it may be null here.
+                _viewModel = this.DataContext as QuotationViewModel;
+            }
+            catch (Exception ex)
+            {
+                AddInTrace.WriteException(ex);
+            }
+        }
+
+        #region Mark radio Button - event
+        private void rdbUseTextChecked(object sender, RoutedEventArgs e)
+        {
+            // The usage event is logged before the null check, so a check is counted even when the
+            // view model is missing.
+            Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(NetInsightResources.CheckQuotes, NetInsightResources.UseMyText,
+                                                                                                    OfficeAppType.Word.ToString(), null, null, null, null,
+                                                                                                    NetInsightResources.RadioButtonCheckedText));
+
+            if(_viewModel == null)
+                return;
+
+            _viewModel.IsUseMyText = true;
+            _viewModel.SetIconIndicator(_viewModel.Quotation);
+        }
+
+        private void rdbMarkTextChecked(object sender, RoutedEventArgs e)
+        {
+            Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(NetInsightResources.CheckQuotes, NetInsightResources.MarkMyChangesText,
+                                                                                                    OfficeAppType.Word.ToString(), null, null, null, null,
+                                                                                                    NetInsightResources.RadioButtonCheckedText));
+            if (_viewModel == null)
+                return;
+
+            _viewModel.IsMarkMyText = true;
+            // With no citation suggestions, marking shows the correct-quote icon straight away
+            // instead of asking the view model.
+            if(_viewModel.SuggestionForCitation != null && _viewModel.SuggestionForCitation.Count > 0)
+            {
+                _viewModel.SetIconIndicator(_viewModel.Quotation);
+            }
+            else
+            {
+                _viewModel.UseCurrentIconIndicator = Images.CorrectQuote;
+                _viewModel.UseCurrentIconToolTip = TaskPaneResources.CorrectQuote;
+
+            }
+
+        }
+
+        private void rdbEditTextChecked(object sender, RoutedEventArgs e)
+        {
+            Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(NetInsightResources.CheckQuotes, NetInsightResources.LetMeEditMyText,
+                                                                                                    OfficeAppType.Word.ToString(), null, null, null, null,
+                                                                                                    NetInsightResources.RadioButtonCheckedText));
+            if (_viewModel == null)
+                return;
+
+            _viewModel.IsEditMyText = true;
+            // When the quote already checks out as correct, choosing to edit shows the
+            // rejected-suggestion icon, because the suggestion is being set aside.
+            if (_viewModel.IsCorrect)
+            {
+                _viewModel.UseCurrentIconIndicator = Images.SuggestedQuoteUserRejects;
+                _viewModel.UseCurrentIconToolTip = TaskPaneResources.SuggestedQuoteUserRejects;
+            }
+            else
+            {
+                _viewModel.SetIconIndicator(_viewModel.Quotation);
+            }
+
+        }
+        #endregion
+
+        #region Suggestion for Quote
+        /// <summary>
+        /// Rebuilds the suggestion document on each binding update, since RichTextBox.Document
+        /// cannot be bound; a null result keeps the old document.
+        /// </summary>
+        private void tbQuoteSuggestion_TargetUpdated(object sender, DataTransferEventArgs e)
+        {
+            try
+            {
+
+                RichTextBox quoteSuggestionTextBox = (RichTextBox)sender;
+                if (quoteSuggestionTextBox.DataContext is QuotationViewModel)
+                {
+                    QuotationViewModel _vmQuote = (QuotationViewModel)quoteSuggestionTextBox.DataContext;
+                    FlowDocument quoteSuggestionTextBoxInline = MarkupTextConverterHelper.ConvertQuoteSugesstion(_vmQuote.Quotation, _vmQuote.SuggestionForQuote, _vmQuote.IsEnabled);
+
+                    if (quoteSuggestionTextBoxInline != null)
+                        quoteSuggestionTextBox.Document = quoteSuggestionTextBoxInline;
+                }
+            }
+            catch (Exception ex)
+            {
+                AddInTrace.WriteException(ex);
+            }
+        }
+        #endregion
+
+        #region Current Content
+        private void QuotationUseMyText_TargetUpdated(object sender, DataTransferEventArgs e)
+        {
+            try
+            {
+
+                RichTextBox quotationUseMyText = (RichTextBox)sender;
+                if (quotationUseMyText.DataContext is QuotationViewModel)
+                {
+                    QuotationViewModel _vmQuote = (QuotationViewModel)quotationUseMyText.DataContext;
+                    // The current text is redrawn only while its option is chosen, so updates for
+                    // other options leave this box as it is.
+                    if (_vmQuote.IsUseMyText)
+                    {
+                        FlowDocument quotationSuggestionTextInline = MarkupTextConverterHelper.ConvertQuoteText(_vmQuote.Quotation, "UseMyText");
+
+                        if (quotationSuggestionTextInline != null)
+                            quotationUseMyText.Document = quotationSuggestionTextInline;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                AddInTrace.WriteException(ex);
+            }
+        }
+        private void QuotationMarkMyText_TargetUpdated(object sender, DataTransferEventArgs e)
+        {
+            try
+            {
+
+                RichTextBox quotationMarkMyText = (RichTextBox)sender;
+                if (quotationMarkMyText.DataContext is QuotationViewModel)
+                {
+                    QuotationViewModel _vmQuote = (QuotationViewModel)quotationMarkMyText.DataContext;
+                    if (_vmQuote.IsMarkMyText)
+                    {
+                        FlowDocument quotationSuggestionTextInline = MarkupTextConverterHelper.ConvertQuoteText(_vmQuote.Quotation, "MarkMyText");
+
+                        if (quotationSuggestionTextInline != null)
+                            quotationMarkMyText.Document = quotationSuggestionTextInline;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                AddInTrace.WriteException(ex);
+            }
+        }
+        #endregion
+
+        /// <summary>
+        /// Resets to the unmarked option and restores the text from the given quotation; throws,
+        /// and logs, if the view model was never set.
+        /// </summary>
+        public void RemoveChanges(QuotationViewModel vmQuotation)
+        {
+            try
+            {
+
+                _viewModel.IsUseMyText = true;
+                _viewModel.EditedQuotationText = vmQuotation.QuotationText;
+            }
+            catch (Exception ex)
+            {
+                AddInTrace.WriteException(ex);
+            }
+        }
+
+        public void SetDocument(Microsoft.Office.Interop.Word.Document doc)
+        {
+            try
+            {
+                // The DataContext is read again here because it may be assigned after
+                // construction; the Word document must be set before the view model works on
+                // quotations.
+                _viewModel = this.DataContext as QuotationViewModel;
+                _viewModel.Doc = doc;
+            }
+            catch (Exception ex)
+            {
+                AddInTrace.WriteException(ex);
+            }
+        }
+    }
+}
