@@ -1,0 +1,97 @@
+// Stand-in for the Microsoft Word interop API (Microsoft.Office.Interop.Word): the text model behind every
+// Word type of this folder. Plain in-memory behaviour, no COM and no layout: a story is a string, '\f' is a
+// page break, positions are 0-based character offsets, and every span handed out stays live across edits.
+using System;
+using System.Collections.Generic;
+
+namespace Microsoft.Office.Interop.Word
+{
+    /// <summary>A text story: the main text of a document or the text of one footnote.</summary>
+    internal sealed class Story
+    {
+        internal Story(_Document document, string text, Footnote footnote)
+        {
+            Document = document;
+            Text = text ?? string.Empty;
+            Footnote = footnote;
+        }
+
+        internal _Document Document { get; }
+        internal string Text { get; private set; }
+        /// <summary>The footnote this story belongs to; null for the main story.</summary>
+        internal Footnote Footnote { get; }
+
+        /// <summary>The main-text position used for pages and sections.</summary>
+        internal int MainPosition(int position)
+        {
+            return Footnote == null ? position : Footnote.Reference.Start;
+        }
+
+        /// <summary>
+        /// Replaces [start, end) with text. Offsets at or after the end shift by the change in length, offsets
+        /// inside the removed span move to its start; this holds for every live span of this story.
+        /// </summary>
+        internal void Replace(int start, int end, string text)
+        {
+            text = text ?? string.Empty;
+            Text = Text.Substring(0, start) + text + Text.Substring(end);
+            int delta = text.Length - (end - start);
+            foreach (Span span in Document.LiveSpans(this))
+            {
+                span.Start = Shift(span.Start, start, end, delta);
+                span.End = Shift(span.End, start, end, delta);
+            }
+        }
+
+        private static int Shift(int offset, int start, int end, int delta)
+        {
+            if (offset >= end) return offset + delta;
+            return offset > start ? start : offset;
+        }
+    }
+
+    /// <summary>A live (story, Start, End) span, kept up to date by the story's edits.</summary>
+    internal sealed class Span
+    {
+        internal Span(Story story, int start, int end)
+        {
+            Story = story;
+            Start = start;
+            End = end;
+        }
+
+        internal Story Story { get; set; }
+        internal int Start { get; set; }
+        internal int End { get; set; }
+
+        internal bool Overlaps(Span other)
+        {
+            if (other.Story != Story) return false;
+            if (Start == End) return other.Start <= Start && Start < other.End;
+            return other.Start < End && Start < other.End;
+        }
+    }
+
+    public delegate void ApplicationEvents4_WindowSelectionChangeEventHandler(Selection Sel);
+
+    public enum WdInformation { wdActiveEndAdjustedPageNumber = 1 }
+
+    public enum WdSelectionType { wdSelectionIP = 1, wdSelectionNormal = 2 }
+
+    public enum WdHeaderFooterIndex { wdHeaderFooterPrimary = 1, wdHeaderFooterFirstPage = 2, wdHeaderFooterEvenPages = 3 }
+
+    public enum WdPageNumberStyle { wdPageNumberStyleArabic = 0, wdPageNumberStyleUppercaseRoman = 1, wdPageNumberStyleLowercaseRoman = 2 }
+
+    internal static class Args
+    {
+        internal static bool IsDefault(object value)
+        {
+            return value == null || value == System.Type.Missing;
+        }
+
+        internal static void RequireDefault(object value, string name)
+        {
+            if (!IsDefault(value)) throw new NotSupportedException("The Word stand-in does not honour " + name + ".");
+        }
+    }
+}
