@@ -1,0 +1,99 @@
+using System.Collections.Generic;
+using Microsoft.Office.Interop.Word;
+using Telbeno.Zalsatia.Client;
+using Telbeno.Zalsatia.Manager;
+using Xunit;
+
+namespace Telbeno.Zalsatia.TaskPane.Tests
+{
+    /// <summary>
+    /// Tests of the add-in's static Word events; one collection, so they do not run side by side.
+    /// </summary>
+    [Collection("Word events")]
+    public class VBAMacrosTests
+    {
+        private readonly Document _document;
+        private readonly List<string> _clicked = new List<string>();
+
+        public VBAMacrosTests()
+        {
+            Application word = new Application();
+            _document = new Document(word, "Brief", "See Smith v. Jones, 1 U.S. 2 (1990). Then more text.");
+            _document.Bookmarks.Add("DT_1", _document.Range(4, 36));
+            _document.Bookmarks.Add("Other", _document.Range(38, 42));
+            VBAMacros.Attach(word);
+        }
+
+        private void Record(object sender, VBAMacros.ClickEventArgs e)
+        {
+            _clicked.Add(e.bookmark.Name);
+        }
+
+        private List<string> ClicksWhileSelecting(int start, int end)
+        {
+            VBAMacros.citeClicked += Record;
+            try
+            {
+                _document.Range(start, end).Select();
+            }
+            finally
+            {
+                VBAMacros.citeClicked -= Record;
+            }
+
+            return _clicked;
+        }
+
+        [Theory]
+        [InlineData(10, 10)]
+        [InlineData(0, 6)]
+        [InlineData(30, 40)]
+        public void SelectionInACiteBookmarkRaisesCiteClicked(int start, int end)
+        {
+            Assert.Equal(new[] { "DT_1" }, ClicksWhileSelecting(start, end));
+        }
+
+        [Theory]
+        [InlineData(1, 2)]
+        [InlineData(39, 40)]
+        public void SelectionOutsideCiteBookmarksRaisesNothing(int start, int end)
+        {
+            Assert.Empty(ClicksWhileSelecting(start, end));
+        }
+
+        [Fact]
+        public void DisabledHandlerRaisesNothing()
+        {
+            VBAMacros.DisableSelectionHandler();
+            try
+            {
+                Assert.Empty(ClicksWhileSelecting(10, 10));
+            }
+            finally
+            {
+                VBAMacros.EnableSelectionHandler();
+            }
+        }
+
+        [Fact]
+        public void ChangingTheCitationFormatRaisesCiteFormatChangedOnce()
+        {
+            OfficeWindow window = OfficeWindowManager.Current.HaveOfficeWindow(_document);
+            int raised = 0;
+            VBAMacros.OnCiteFormatChanged handler = (sender, e) => raised++;
+            VBAMacros.citeFormatChanged += handler;
+            try
+            {
+                window.CurrentCitationFormat = "Bluebook";
+                window.CurrentCitationFormat = "Bluebook";
+            }
+            finally
+            {
+                VBAMacros.citeFormatChanged -= handler;
+            }
+
+            Assert.Equal(1, raised);
+            Assert.Equal("Bluebook", window.CurrentCitationFormat);
+        }
+    }
+}
