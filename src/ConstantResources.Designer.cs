@@ -50,10 +50,7 @@ namespace Telbeno.Zalsatia.TaskPane {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;![CDATA[
-        /// &lt;span style=&quot;color:#00A3A3; font-weight:bold; text-decoration: underline;&quot;&gt;Added Language:&lt;/span&gt;
-        /// &lt;br /&gt;&lt;br /&gt;{0}&lt;br /&gt;
-        /// ]]&gt;.
+        ///   Looks up a localized string similar to &lt;added&gt;.
         /// </summary>
         internal static string AddedTagBegin {
             get {
@@ -62,7 +59,7 @@ namespace Telbeno.Zalsatia.TaskPane {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;![CDATA[&lt;br /&gt;&lt;br /&gt;{0}]]&gt;.
+        ///   Looks up a localized string similar to &lt;/added&gt;.
         /// </summary>
         internal static string AddedTagEnd {
             get {
@@ -107,10 +104,7 @@ namespace Telbeno.Zalsatia.TaskPane {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;![CDATA[
-        /// &lt;span style=&quot;color:#F9161A; font-weight:bold; text-decoration: underline;&quot; &gt;Deleted Language:&lt;/span&gt;
-        /// &lt;br /&gt;&lt;br /&gt;{0}&lt;br /&gt;
-        /// ]]&gt;.
+        ///   Looks up a localized string similar to &lt;removed&gt;.
         /// </summary>
         internal static string RemovedTagBegin {
             get {
@@ -119,8 +113,7 @@ namespace Telbeno.Zalsatia.TaskPane {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;![CDATA[
-        /// &lt;br /&gt;&lt;br /&gt;{0}]]&gt;.
+        ///   Looks up a localized string similar to &lt;/removed&gt;.
         /// </summary>
         internal static string RemovedTagEnd {
             get {
@@ -129,7 +122,7 @@ namespace Telbeno.Zalsatia.TaskPane {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;font color=&quot;Black&quot;&gt;.
+        ///   Looks up a localized string similar to Black.
         /// </summary>
         internal static string TextColorBlack {
             get {
@@ -138,7 +131,7 @@ namespace Telbeno.Zalsatia.TaskPane {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;font color=&quot;Green&quot;&gt;.
+        ///   Looks up a localized string similar to Green.
         /// </summary>
         internal static string TextColorGreen {
             get {
@@ -147,7 +140,7 @@ namespace Telbeno.Zalsatia.TaskPane {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;font color=&quot;Red&quot;&gt;.
+        ///   Looks up a localized string similar to Red.
         /// </summary>
         internal static string TextColorRed {
             get {
