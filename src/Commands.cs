@@ -5,7 +5,7 @@ namespace Telbeno.Zalsatia.TaskPane
     /// <summary>
     /// Crossover commands from pages
     /// </summary>
-    public static class Commands
+    public static class TaskPaneCommands
     {
         #region Private Fields
 

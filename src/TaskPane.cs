@@ -185,11 +185,11 @@ namespace Telbeno.Zalsatia.TaskPane
         {
             switch (textColor)
             {
-                case Dakota.Common.Data.LevStructs.ColorEnum.red:
+                case Dakota.Common.Data.LevStructs.ColorEnum.Red:
                     return ConstantResources.TextColorRed;
-                case Dakota.Common.Data.LevStructs.ColorEnum.green:
+                case Dakota.Common.Data.LevStructs.ColorEnum.Green:
                     return ConstantResources.TextColorGreen;
-                case Dakota.Common.Data.LevStructs.ColorEnum.blue:
+                case Dakota.Common.Data.LevStructs.ColorEnum.Blue:
                     return ConstantResources.TextColorBlack;
                 default:
                     return ConstantResources.TextColorBlack;
@@ -288,11 +288,11 @@ namespace Telbeno.Zalsatia.TaskPane
         {
             switch (textColor)
             {
-                case Dakota.Common.Data.LevStructs.ColorEnum.red:
+                case Dakota.Common.Data.LevStructs.ColorEnum.Red:
                     return ConstantResources.TextColorRed;
-                case Dakota.Common.Data.LevStructs.ColorEnum.green:
+                case Dakota.Common.Data.LevStructs.ColorEnum.Green:
                     return ConstantResources.TextColorGreen;
-                case Dakota.Common.Data.LevStructs.ColorEnum.blue:
+                case Dakota.Common.Data.LevStructs.ColorEnum.Blue:
                     return ConstantResources.TextColorBlack;
                 default:
                     return ConstantResources.TextColorBlack;
@@ -379,14 +379,14 @@ namespace Telbeno.Zalsatia.TaskPane
                     iconString = value[2] as string;
 
                 valString = CommonFunctions.CorrectString(valString);
-                IEnumerable<XNode> xmlRemoved = XElement.Parse(CommonFunctions.ConvertToRemovedXml("<original>" + valString + "</original>")).Nodes();
+                IEnumerable<XNode> xmlRemoved = XElement.Parse(CommonFunctions.ConvertToXml("<original>" + valString + "</original>")).Nodes();
                 string styleEndString = string.Empty;
                 string styleStartString = string.Empty;
                 string beginText = string.Empty;
                 string remaingText = valString;
                 string changeTextBeginTag = ConstantResources.RemovedTagBegin;
                 string changeTextEndTag = ConstantResources.RemovedTagEnd;
-                UserPreferencesElement userPreference = Preferences.Current.UserPreferencesElement;
+                XElement userPreference = Helper.Preferences.Current.UserPreferencesElement;
                 TextStyle currentStyle = TextStyle.None;
                 if (!string.IsNullOrEmpty(valString))
                 {

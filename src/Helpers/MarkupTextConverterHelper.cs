@@ -59,14 +59,14 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                     // Wrapping the text in a single root element lets XElement.Parse accept a mix
                     // of plain text and tags; the nodes read below are that root's direct
                     // children, in document order.
-                    string xmlString = CommonFunctions.ConvertToRemovedXml("<original>" + inputString + "</original>");
+                    string xmlString = CommonFunctions.ConvertToXml("<original>" + inputString + "</original>");
                     IEnumerable<XNode> nodes = XElement.Parse(xmlString).Nodes();
                     string textEnd = string.Empty;
                     string textStart = string.Empty;
                     string storedInputString = inputString;
                     string startRemoved = ConstantResources.RemovedTagBegin;
                     string endRemoved = ConstantResources.RemovedTagEnd;
-                    UserPreferences userPreferences = Preferences.Current.UserPreferencesElement;
+                    XElement userPreferences = Preferences.Current.UserPreferencesElement;
                     MarkupTextConverterHelper.TextStyle textStyle = MarkupTextConverterHelper.TextStyle.None;
 
                     // Always true after the IsNullOrWhiteSpace check above.
@@ -263,14 +263,14 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                 if (!string.IsNullOrWhiteSpace(inputString))
                 {
                     inputString = CommonFunctions.CorrectString(inputString);
-                    string xmlString = CommonFunctions.ConvertToRemovedXml("<original>" + inputString + "</original>");
+                    string xmlString = CommonFunctions.ConvertToXml("<original>" + inputString + "</original>");
                     IEnumerable<XNode> nodes = XElement.Parse(xmlString).Nodes();
                     string textEnd = string.Empty;
                     string textStart = string.Empty;
                     string storedInputString = inputString;
                     string startRemoved = ConstantResources.RemovedTagBegin;
                     string endRemoved = ConstantResources.RemovedTagEnd;
-                    UserPreferences userPreferences = Preferences.Current.UserPreferencesElement;
+                    XElement userPreferences = Preferences.Current.UserPreferencesElement;
                     MarkupTextConverterHelper.TextStyle textStyle = MarkupTextConverterHelper.TextStyle.None;
 
                     if (!string.IsNullOrEmpty(inputString))
@@ -413,8 +413,7 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
 
                 if (!string.IsNullOrWhiteSpace(inputString))
                 {
-                    // ConvertToXml is used here, unlike ConvertToRemovedXml in the markup methods,
-                    // and CorrectString is not applied to the whole input first. Suggestions carry
+                    // ConvertToXml is used here, as in the markup methods, but CorrectString is not applied to the whole input first. Suggestions carry
                     // both added and removed tags.
                     string xmlString = CommonFunctions.ConvertToXml("<suggestion>" + inputString + "</suggestion>");
                     IEnumerable<XNode> nodes = XElement.Parse(xmlString).Nodes();

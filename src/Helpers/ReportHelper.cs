@@ -13,6 +13,7 @@ using System.Web;
 using Telbeno.Zalsatia.Logger;
 using Outlook = Microsoft.Office.Interop.Outlook;
 using Dakota.Common.Data.LevStructs;
+using Telbeno.Zalsatia.TaskPane.Views;
 
 namespace Telbeno.Zalsatia.TaskPane.Helpers
 {
@@ -51,19 +52,19 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                 // only a header and footer and no subject.
                 switch (operation)
                 {
-                    case DocumentOperation.CheckCiteFormatDocument:
+                    case DocumentOperation.CheckCiteFormat:
                         CheckCiteFormatViewModel _cvm = _viewModel as CheckCiteFormatViewModel;
                         rv.Subject = _cvm.DocCaption;
 
                         str.Append(GetCCFReportBody(_cvm, _doc));
                         break;
-                    case DocumentOperation.CheckQuotesDocument:
+                    case DocumentOperation.CheckQuotation:
                         CheckQuotesViewModel _qvm = _viewModel as CheckQuotesViewModel;
                         rv.Subject = _qvm.DocCaption;
 
                         str.Append(GetCQReportBody(_qvm));
                         break;
-                    case DocumentOperation.TableOfAuthoritiesDocument:
+                    case DocumentOperation.TOA:
                         TableOfAuthoritiesViewModel _toavm = _viewModel as TableOfAuthoritiesViewModel;
                         rv.Subject = _toavm.DocCaption;
 
@@ -103,19 +104,19 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                 // heading, HTML-encoded.
                 switch (operation)
                 {
-                    case DocumentOperation.CheckCiteFormatDocument:
+                    case DocumentOperation.CheckCiteFormat:
                         CheckCiteFormatViewModel _cvm = _viewModel as CheckCiteFormatViewModel;
                         str.AppendFormat("<br/><div align=\"center\" style=\"font-family:verdana;font-size:12px;color:#333333\"><b>{0}</b></div><br/>", HttpUtility.HtmlEncode(_cvm.DocCaption));
                         
                         str.Append(GetCCFReportBody(_cvm, _doc));
                         break;
-                    case DocumentOperation.CheckQuotesDocument:
+                    case DocumentOperation.CheckQuotation:
                         CheckQuotesViewModel _qvm = _viewModel as CheckQuotesViewModel;
                         str.AppendFormat("<br/><div align=\"center\" style=\"font-family:verdana;font-size:12px;color:#333333\"><b>{0}</b></div><br/>", HttpUtility.HtmlEncode(_qvm.DocCaption));
 
                         str.Append(GetCQReportBody(_qvm));
                         break;
-                    case DocumentOperation.TableOfAuthoritiesDocument:
+                    case DocumentOperation.TOA:
                         TableOfAuthoritiesViewModel _toavm = _viewModel as TableOfAuthoritiesViewModel;
                         str.AppendFormat("<br/><div align=\"center\" style=\"font-family:verdana;font-size:12px;color:#333333\"><b>{0}</b></div><br/>", HttpUtility.HtmlEncode(_toavm.DocCaption));
 
@@ -331,7 +332,7 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
 
                 // Uses the filtered list while a narrowing is applied, so the report matches what
                 // the view shows.
-                List<QuotationViewModel> locQuotationList = (_viewModel.IsNarrowByApplied) ? _viewModel.FilteredQuotationsList : _viewModel.QuotationsList;
+                IEnumerable<QuotationViewModel> locQuotationList = (_viewModel.IsNarrowByApplied) ? _viewModel.FilteredQuotationsList : _viewModel.QuotationsList;
 
                 foreach (QuotationViewModel qvm in locQuotationList)
                 {

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;
-using Minerex.AbstractDocLibrary;
-using Minerex.ClientFunctionality;
-using Telbeno.Zalsatia.ClientFacade;
+using Dakota.AbstractDocLibrary;
+using Dakota.ClientFunctionality;
 using Telbeno.Zalsatia.Common;
 using Telbeno.Zalsatia.ExceptionHandler;
 using Telbeno.Zalsatia.Helper;
@@ -28,6 +27,8 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
         private Visibility showReparentedCitationIcon = Visibility.Collapsed;
         private bool isCheckParentButtonEnabled = true;
         private bool isSubmitButtonEnabled;
+
+        public CheckCiteFormat CheckCiteFormat { get; set; }
 
         public DocToolsCite Citation
         {

@@ -17,7 +17,6 @@ using System.Xml.Linq;
 using MicDoc = Microsoft.Office.Interop.Word.Document;
 using MicFootnote = Microsoft.Office.Interop.Word.Footnote;
 using InstrumentationService = Telbeno.Zalsatia.Diagnostics.Service;
-using static Telbeno.Zalsatia.Common.ZalsatiaEnumeration;
 using System.Collections.ObjectModel;
 using System.Linq;
 

@@ -238,6 +238,11 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
         #region PublicMethods
         public void Populate(Document document)
         {
+            WRMatches.Clear();
+            foreach (var s in SuggestionEnumerator.ForDocument(WRManager.Kernel, document))
+            {
+                WRMatches.Add(new WRNavigationEntry(Convert.ToString(s.ActionType), s.Range.Text, s.Range.Start, s.Range.End, s.Range));
+            }
             SetDocumentSelectionNavigationEntry(document);
             // Only Suggested and Deleted entries count toward the total; other action types are
             // ignored.
@@ -326,6 +331,8 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
 
         public void InvalidateRakebuttons(DocumentWrapper wrapper)
         {
+            // The list is rebuilt from the document's suggestions, so the entry just acted on is gone.
+            Populate(doc);
             // Once no suggestions remain, the WordRake state is reset, the three ribbon controls
             // are refreshed, and the task pane is removed.
             if (WRManager.Current.NavigationModel != null && WRManager.Current.NavigationModel.WRMatches.Count <= 0)

@@ -20,6 +20,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
         private int _zoomValue;
         private Microsoft.Office.Interop.Word.Document _doc;
         private IOfficeWindow _officeWindow;
+        private Manager.WordControl _wordControl;
 
         public bool AuthenticationException
         {

@@ -51,6 +51,22 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
             }
         }
 
+        /// <summary>
+        /// The shared kernel, built the way Accept and IsDocHasPendingSuggestion build it.
+        /// </summary>
+        internal static DependencyKernel Kernel
+        {
+            get
+            {
+                if (_kernel == null)
+                {
+                    _kernel = Current.CreateKernel();
+                    _kernel.Bind<IVersionInfo>().To<VersionImplementation>();
+                }
+                return _kernel;
+            }
+        }
+
         #endregion
 
         #region Wordrake Actions

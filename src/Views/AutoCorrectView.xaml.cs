@@ -8,7 +8,6 @@ namespace Telbeno.Zalsatia.TaskPane.Views
     using Telbeno.Zalsatia.Diagnostics.Service;
     using Telbeno.Zalsatia.Helper;
     using Telbeno.Zalsatia.Logger;
-    using Telbeno.Zalsatia.TaskPane.Extensions;
     using Telbeno.Zalsatia.TaskPane.Helpers;
     using Telbeno.Zalsatia.TaskPane.ViewModels;
 
@@ -92,7 +91,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(
                                                          NetInsightResources.CheckCiteFormat,
                                                          NetInsightResources.AutoCorrectSubmitText,
-                                                         Telbeno.Zalsatia.Common.OfficeAppType.word.ToString(),
+                                                         Telbeno.Zalsatia.Common.OfficeAppType.Word.ToString(),
                                                          null,
                                                          null,
                                                          null,

@@ -6,7 +6,6 @@ namespace Telbeno.Zalsatia.TaskPane.Views
     using System.Windows.Data;
     using System.Windows.Input;
     using Telbeno.Zalsatia.Logger;
-    using Telbeno.Zalsatia.TaskPane.Extensions;
     using Telbeno.Zalsatia.TaskPane.Helpers;
     using Telbeno.Zalsatia.TaskPane.ViewModels;
 

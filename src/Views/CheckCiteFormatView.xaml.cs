@@ -56,7 +56,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 _viewModel.OfficeWindow = officeWindow;
                 // The saved zoom is applied at construction time, so the grid opens at the user's
                 // last zoom level.
-                _viewModel.ZoomValue = Preferences.Current.CcfZoomValue;
+                _viewModel.ZoomValue = Helper.Preferences.Current.CcfZoomValue;
 
                 ApplyZoomValue();
                 SizeChanged += SetScrollViewerProperty;
@@ -1066,7 +1066,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
 
                             _viewModel.GetFilteredCitation(narrowByDt, narrowByDt.CitationIndex, false);
                             //only when shep signal is in the ccf report
-                            if (Preferences.Current.IsCcfShepSignal)
+                            if (Helper.Preferences.Current.IsCcfShepSignal)
                             {
                                 //reset when shep or pinpoint signals are filtered
                                 SignalNarrowByCombo.SelectedIndex = 0;
@@ -1081,7 +1081,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                                 _viewModel.IsNarrowByApplied = false;
                                 _viewModel.PopulateFullCitationList(_viewModel.CheckCiteFormat.Cites, _viewModel.CheckCiteFormat.SelectedCitation);
                                 //only when shep signal is in the ccf report
-                                if (Preferences.Current.IsCcfShepSignal)
+                                if (Helper.Preferences.Current.IsCcfShepSignal)
                                 {
                                     //reset when shep or pinpoint signals are filtered
                                     SignalNarrowByCombo.SelectedIndex = 0;
@@ -1341,7 +1341,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
         private void imgHelp_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             HelpWindow helpWindow = new HelpWindow(string.Format(TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("CCFHelpURL"),
-                String.Format(Preferences.Current.GetEntitlementMappingForCurrentUser())));
+                String.Format(Helper.Preferences.Current.GetEntitlementMappingForCurrentUser())));
 
             helpWindow.Show();
         }

@@ -28,6 +28,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
 
         _viewModel = DataContext as NavigationViewModel;
         _viewModel.Doc = doc;
+        _viewModel.doc = doc;
         _viewModel.OfficeWindow = officeWindow;
       }
       catch (Exception ex)

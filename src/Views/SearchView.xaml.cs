@@ -49,7 +49,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
 
                 // Restore the saved zoom before applying it, so the view opens at the user's
                 // level.
-                _viewModel.ZoomValue = Preferences.Current.CqZoomValue;
+                _viewModel.ZoomValue = Helper.Preferences.Current.CqZoomValue;
                 ApplyZoomValue();
             }
             catch (Exception ex)

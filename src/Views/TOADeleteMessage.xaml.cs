@@ -5,10 +5,8 @@ using System.Windows.Controls;
 using Telbeno.Zalsatia.TaskPane.ViewModels;
 using Telbeno.Zalsatia.Common;
 using Telbeno.Zalsatia.Diagnostics.Service;
-using Telbeno.Zalsatia.Diagnostics.Service.Instrumentation.Entities;
 using Telbeno.Zalsatia.Helper;
 using Telbeno.ZALSATIA.Manager;
-using Telbeno.Zalsatia.Manager.Instrumentation.Entities;
 using Telbeno.Zalsatia.Logger;
 
 namespace Telbeno.Zalsatia.TaskPane.Views

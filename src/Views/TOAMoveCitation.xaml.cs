@@ -5,10 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Telbeno.Zalsatia.Logger;
 using Telbeno.Zalsatia.Diagnostics.Service;
-using Telbeno.Zalsatia.Diagnostics.Service.Instrumentation.Entities;
 using Telbeno.Zalsatia.Helper;
 using Telbeno.ZALSATIA.Manager;
-using Telbeno.Zalsatia.Manager.Instrumentation.Entities;
 using Telbeno.Zalsatia.Common;
 
 namespace Telbeno.Zalsatia.TaskPane.Views

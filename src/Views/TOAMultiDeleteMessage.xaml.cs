@@ -7,10 +7,8 @@ using System.Windows.Controls.Primitives;
 using Telbeno.Zalsatia.Common;
 using Telbeno.Zalsatia.Logger;
 using Telbeno.Zalsatia.Diagnostics.Service;
-using Telbeno.Zalsatia.Diagnostics.Service.Instrumentation.Entities;
 using Telbeno.Zalsatia.Helper;
 using Telbeno.ZALSATIA.Manager;
-using Telbeno.Zalsatia.Manager.Instrumentation.Entities;
 using System.Collections.ObjectModel;
 
 namespace Telbeno.Zalsatia.TaskPane.Views

@@ -576,7 +576,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 CustomMessageReturn refreshResult = CustomMessageBox.Show(TaskPaneResources.RefreshReportDialogTOAResultMessage, TaskPaneResources.TelbenoForMicrosoftOfficeText, CustomMessageButtons.YesNo, CustomMessageIcons.None);
 
                 //Not to Refresh Report unless Yes is pressed
-                if (refreshResult != CustomMessageReturn.btnYes)
+                if (refreshResult != CustomMessageReturn.Yes)
                 {
                     return;
                 }

@@ -9,7 +9,7 @@ using System.Windows.Input;
 
 namespace Telbeno.Zalsatia.TaskPane.Views
 {
-    public partial class ToaAdvFormattingView : Window
+    public partial class ToaAdvFormattingView : System.Windows.Window
     {
         private TableOfAuthoritiesViewModel _viewModel;
 
@@ -73,7 +73,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
         {
             try
             {
-                Instrumentation.Current.InstrumentLog(Helper.InstrumentationHelper.PrepareInstrumentationData(NetInsightResources.TOA, NetInsightResources.FormatOptionsOkText, Common.OfficeAppType.WORD.ToString(), null, null, null, null, NetInsightResources.FormatOptionsOkClicked));
+                Instrumentation.Current.InstrumentLog(Helper.InstrumentationHelper.PrepareInstrumentationData(NetInsightResources.TOA, NetInsightResources.FormatOptionsOkText, Common.OfficeAppType.Word.ToString(), null, null, null, null, NetInsightResources.FormatOptionsOkClicked));
                 // The flag is set before saving, so if SaveTOA or the document save throws,
                 // IsFormatApplied stays true even though the window stays open.
                 _isFormatApplied = true;
@@ -96,7 +96,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
         /// <param name="e"></param>
         private void Cancel_Button_Click(object sender, RoutedEventArgs e)
         {
-            Instrumentation.Current.InstrumentLog(Helper.InstrumentationHelper.PrepareInstrumentationData(NetInsightResources.TOA, NetInsightResources.FormatOptionsCancelText, Common.OfficeAppType.WORD.ToString(), null, null, null, null, NetInsightResources.FormatOptionCancelClicked));
+            Instrumentation.Current.InstrumentLog(Helper.InstrumentationHelper.PrepareInstrumentationData(NetInsightResources.TOA, NetInsightResources.FormatOptionsCancelText, Common.OfficeAppType.Word.ToString(), null, null, null, null, NetInsightResources.FormatOptionCancelClicked));
             _isFormatApplied = false;
             this.Close();
         }
@@ -126,7 +126,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
             // The flag is raised before FromXml runs, which may clear it; only when it is still
             // true afterwards are the defaults saved and the window closed.
             _viewModel.IsRestoreDefaultContinue = true;
-            Instrumentation.Current.InstrumentLog(Helper.InstrumentationHelper.PrepareInstrumentationData(NetInsightResources.TOA, NetInsightResources.FormatOptionsRestoreDefaultsText, Common.OfficeAppType.WORD.ToString(), null, null, null, null, NetInsightResources.FormatOptionsRestoreDefaultsClicked));
+            Instrumentation.Current.InstrumentLog(Helper.InstrumentationHelper.PrepareInstrumentationData(NetInsightResources.TOA, NetInsightResources.FormatOptionsRestoreDefaultsText, Common.OfficeAppType.Word.ToString(), null, null, null, null, NetInsightResources.FormatOptionsRestoreDefaultsClicked));
             // Defaults come from the global preference XML and overwrite the current choices in
             // the view model before anything is saved.
             _viewModel.FromXml(Helper.Preferences.Current.TableOfAuthoritiesPreferenceXml);
