@@ -651,7 +651,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
             {
                 Hyperlink page = (Hyperlink)sender;
                 // The page number comes from the hyperlink's CommandParameter, which is bound to
-                // the row's PageNumber.
+                // one of the row's PageNumbers.
                 _viewModel.SetPageNumber(page.CommandParameter.ToString());
                 //Instrumentation
                 Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(NetInsightResources.TOA, NetInsightResources.SelectPageText, OfficeAppType.Word.ToString(), null, null, null, null, NetInsightResources.SelectPageClicked + page.CommandParameter.ToString()));
