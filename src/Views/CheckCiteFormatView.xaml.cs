@@ -363,7 +363,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
         {
             try
             {
-                using (ProgressForm progressScreen = new ProgressForm(DocumentOperation.UpdateCitation, false))
+                using (ProgressForm progressScreen = new ProgressForm(DocumentOperation.AddCitation, false))
                 {
                     // The update cannot be cancelled from the progress dialog.
                     progressScreen.ViewModel.SetCancelVisiblity(false);

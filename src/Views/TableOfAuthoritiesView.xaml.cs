@@ -1274,10 +1274,10 @@ namespace Telbeno.Zalsatia.TaskPane.Views
             var cm = this.FindResource("cmUpdateCite") as System.Windows.Controls.ContextMenu;
             // The menu opens only when the checks above passed. It takes its DataContext from
             // PlacementTarget, which is the Manage Citations button.
-            cm.IsOpen = _viewModel.ShowUpdateCiteMenu;
             //Rendering the context menu next to button control
             cm.PlacementTarget = ManageCitationBtn;
             cm.Placement = PlacementMode.Bottom;
+            cm.IsOpen = _viewModel.ShowUpdateCiteMenu;
         }
 
         //PWR2.3- Delete multiple Citation Command
