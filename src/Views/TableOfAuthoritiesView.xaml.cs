@@ -576,7 +576,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 CustomMessageReturn refreshResult = CustomMessageBox.Show(TaskPaneResources.RefreshReportDialogTOAResultMessage, TaskPaneResources.TelbenoForMicrosoftOfficeText, CustomMessageButtons.YesNo, CustomMessageIcons.None);
 
                 //Not to Refresh Report unless Yes is pressed
-                if (refreshResult != CustomMessageReturn.btnYes)
+                if (refreshResult != CustomMessageReturn.Yes)
                 {
                     return;
                 }
@@ -651,7 +651,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
             {
                 Hyperlink page = (Hyperlink)sender;
                 // The page number comes from the hyperlink's CommandParameter, which is bound to
-                // the row's PageNumber.
+                // one of the row's PageNumbers.
                 _viewModel.SetPageNumber(page.CommandParameter.ToString());
                 //Instrumentation
                 Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(NetInsightResources.TOA, NetInsightResources.SelectPageText, OfficeAppType.Word.ToString(), null, null, null, null, NetInsightResources.SelectPageClicked + page.CommandParameter.ToString()));
@@ -1274,10 +1274,10 @@ namespace Telbeno.Zalsatia.TaskPane.Views
             var cm = this.FindResource("cmUpdateCite") as System.Windows.Controls.ContextMenu;
             // The menu opens only when the checks above passed. It takes its DataContext from
             // PlacementTarget, which is the Manage Citations button.
-            cm.IsOpen = _viewModel.ShowUpdateCiteMenu;
             //Rendering the context menu next to button control
             cm.PlacementTarget = ManageCitationBtn;
             cm.Placement = PlacementMode.Bottom;
+            cm.IsOpen = _viewModel.ShowUpdateCiteMenu;
         }
 
         //PWR2.3- Delete multiple Citation Command
