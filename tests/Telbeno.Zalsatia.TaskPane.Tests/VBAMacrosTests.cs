@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Dakota.AbstractDocLibrary;
 using Microsoft.Office.Interop.Word;
 using Telbeno.Zalsatia.Client;
 using Telbeno.Zalsatia.Manager;
@@ -73,6 +74,26 @@ namespace Telbeno.Zalsatia.TaskPane.Tests
             {
                 VBAMacros.EnableSelectionHandler();
             }
+        }
+
+        [Fact]
+        public void ScrollToCiteSelectsTheBookmarkWithoutRaisingCiteClicked()
+        {
+            VBAMacros.citeClicked += Record;
+            try
+            {
+                new WordControl(_document).ScrollToCite(new DocToolsCite { name = "dt_1" });
+
+                Assert.Equal("Smith v. Jones, 1 U.S. 2 (1990).", _document.ActiveWindow.Selection.Range.Text);
+                Assert.Empty(_clicked);
+                _document.Range(10, 10).Select();
+            }
+            finally
+            {
+                VBAMacros.citeClicked -= Record;
+            }
+
+            Assert.Equal(new[] { "DT_1" }, _clicked);
         }
 
         [Fact]
