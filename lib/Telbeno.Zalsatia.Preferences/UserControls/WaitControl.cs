@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace Telbeno.Zalsatia.Preferences.UserControls
@@ -14,8 +15,8 @@ namespace Telbeno.Zalsatia.Preferences.UserControls
         /// </summary>
         public WaitControl()
         {
-            _progressBar = new ProgressBar { Height = 16, Margin = new System.Windows.Thickness(0, 6, 0, 0) };
-            StackPanel panel = new StackPanel { Margin = new System.Windows.Thickness(12) };
+            _progressBar = new ProgressBar { Height = 16, Margin = new Thickness(0, 6, 0, 0) };
+            StackPanel panel = new StackPanel { Margin = new Thickness(12) };
             panel.Children.Add(new TextBlock { Text = "Loading…" });
             panel.Children.Add(_progressBar);
             Content = panel;

@@ -322,7 +322,7 @@ namespace Telbeno.Zalsatia.Manager
         /// </summary>
         private void Build()
         {
-            List<TOA_Entry> entries = new List<TOA_Entry>();
+            Dictionary<string, TOA_Entry> entries = new Dictionary<string, TOA_Entry>();
             Cites = new List<DocToolsCite>();
             foreach (DocToolsCite cite in _checkCiteFormat.Cites)
             {
@@ -339,11 +339,11 @@ namespace Telbeno.Zalsatia.Manager
                     continue;
                 }
 
-                TOA_Entry entry = entries.FirstOrDefault(e => e.entry_text == text);
-                if (entry == null)
+                TOA_Entry entry;
+                if (!entries.TryGetValue(text, out entry))
                 {
                     entry = new TOA_Entry { entry_text = text };
-                    entries.Add(entry);
+                    entries.Add(text, entry);
                 }
 
                 entry.cites.Add(cite);
@@ -355,12 +355,14 @@ namespace Telbeno.Zalsatia.Manager
             {
                 foreach (Tuple<string, List<TOA_Entry>> heading in TOA_List)
                 {
-                    layout.Add(Tuple.Create(heading.Item1, heading.Item2.Select(e => entries.FirstOrDefault(n => n.entry_text == e.entry_text)).Where(e => e != null).ToList()));
+                    List<TOA_Entry> kept = heading.Item2.Where(e => entries.ContainsKey(e.entry_text)).Select(e => entries[e.entry_text]).ToList();
+                    layout.Add(Tuple.Create(heading.Item1, kept));
                 }
             }
 
-            IEnumerable<TOA_Entry> unplaced = entries
-                .Where(e => !layout.Any(h => h.Item2.Contains(e)))
+            HashSet<TOA_Entry> placed = new HashSet<TOA_Entry>(layout.SelectMany(h => h.Item2));
+            IEnumerable<TOA_Entry> unplaced = entries.Values
+                .Where(e => !placed.Contains(e))
                 .OrderBy(e => system_category_list.IndexOf(DefaultHeading(e)))
                 .ThenBy(e => CommonFunctions.CorrectMarkUp(e.entry_text), StringComparer.CurrentCultureIgnoreCase);
             foreach (TOA_Entry entry in unplaced)
