@@ -7,6 +7,8 @@ using Xunit;
 
 namespace Telbeno.Zalsatia.TaskPane.Tests
 {
+    using Preferences = Telbeno.Zalsatia.Helper.Preferences;
+
     public class PreferencesTests : IDisposable
     {
         private readonly string _originalPath = Preferences.UserFilePath;
