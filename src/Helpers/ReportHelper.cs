@@ -425,7 +425,7 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                             pageNumBuilder.Append(HttpUtility.HtmlEncode(pgnos));
                             pageNumBuilder.Append(", ");
                         }
-                        htmlTableBuilder.AppendFormat("<td style=\"font-family:verdana;font-size:12px;color:#333333;word-wrap: break-word;width:90%;\">{0}</td><td style=\"font-family:verdana;font-size:12px;color:#333333;padding-bottom:12px;vertical-align:top;text-align:right;width:10%;\"><ul>{1}</ul></td>", HttpUtility.HtmlEncode(toaEnt.FullText), pageNumBuilder.ToString().Trim().Trim(','));
+                        htmlTableBuilder.AppendFormat("<td style=\"font-family:verdana;font-size:12px;color:#333333;word-wrap: break-word;width:90%;\">{0}</td><td style=\"font-family:verdana;font-size:12px;color:#333333;padding-bottom:12px;vertical-align:top;text-align:right;width:10%;\"><ul>{1}</ul></td>", HttpUtility.HtmlEncode(CommonFunctions.CorrectMarkUp(toaEnt.FullText)), pageNumBuilder.ToString().Trim().Trim(','));
                         // Cleared for every entry so page lists do not accumulate.
                         pageNumBuilder.Clear();
                     }

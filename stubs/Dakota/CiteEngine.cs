@@ -46,7 +46,7 @@ namespace Dakota.ClientFunctionality
 
         private const string Sp = @"[ \t]+", Os = @"[ \t]*";
         // A party word is capitalised; an introductory signal is not part of the case name.
-        private const string Word = @"(?!(?:See|Also|But|Cf|Accord|Contra|Compare|In)\b)[A-Z][\w'&.\-]*";
+        private const string Word = @"(?!(?:See|Also|But|Cf|Accord|Contra|Compare|In|Under|Following|Unlike|As|Per|Citing|Quoting)\b)[A-Z][\w'&.\-]*";
         private const string Party = Word + "(?:" + Sp + Word + ")*";
         private const string Pinpoint = @"\d+(?:[-–]\d+)?";
         private const string Case = @"(?<![\w'&.\-])(?<p1>" + Party + ")" + Sp + @"(?<v>vs?\.?)" + Sp + "(?<p2>" + Party + ")"
@@ -199,6 +199,11 @@ namespace Dakota.ClientFunctionality
                 if (range.Start == range.End) mark.Delete();
             }
             List<Range> known = CiteBookmarks(doc).Select(b => b.Range).ToList();
+            // The text of an inserted table of authorities holds no new cites.
+            for (int i = 1; i <= doc.TablesOfAuthorities.Count; i++)
+            {
+                known.Add(doc.TablesOfAuthorities[i].Range);
+            }
             foreach (Match m in ScanPattern.Matches(doc.Content.Text))
             {
                 int end = m.Index + m.Length;
@@ -234,6 +239,12 @@ namespace Dakota.ClientFunctionality
                 cite.isConfirmed = state != null && state.Confirmed;
                 cite.isManaged = state != null && state.Managed;
                 cite.Parsed = Parse(cite.fullText);
+                if (cite.Parsed == null && state != null && state.ParentOverride != null && state.ParentOverride != "none")
+                {
+                    // A short form given another parent is written "<party>, <volume> <reporter> at <pin>", which
+                    // no pattern reads: it stays a short form of that parent.
+                    cite.Parsed = new ParsedCite { Kind = CiteKind.ShortForm, Corrected = cite.fullText, Markup = cite.fullText };
+                }
                 if (cite.Parsed == null)
                 {
                     cite.isNotUnderstandable = true;

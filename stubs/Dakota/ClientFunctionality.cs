@@ -208,7 +208,10 @@ namespace Dakota.ClientFunctionality
             _ccf = ccf;
         }
 
-        /// <summary>Keeps the cite's text as its original (first time only), writes text, rebuilds; the flags have no effect.</summary>
+        /// <summary>
+        /// Keeps the cite's text as its original (first time only, and only when the text changes), writes text,
+        /// rebuilds; the flags have no effect.
+        /// </summary>
         public void UseSuggestion(DocToolsCite cite, string text, bool requiresRefresh, bool isCorrect, bool flag)
         {
             Apply(_ccf.ODoc, cite.name, text);
@@ -220,7 +223,7 @@ namespace Dakota.ClientFunctionality
             Bookmark mark = CiteEngine.Find(doc, name);
             if (mark == null) return;
             CiteState state = CiteEngine.CiteState(doc, name);
-            if (state.Original == null) state.Original = mark.Range.Text;
+            if (state.Original == null && mark.Range.Text != text) state.Original = mark.Range.Text;
             CiteEngine.WriteCite(doc, name, text);
         }
 

@@ -32,6 +32,7 @@ namespace Dakota.Common
                 originalCite = docCite.fullText,
                 tabName = authority.Parsed != null && authority.Parsed.Kind == CiteKind.Case ? authority.Parsed.Parties : authority.fullText,
                 citationPin = docCite.Parsed != null ? docCite.Parsed.Pin : string.Empty,
+                Quotation = this,
             };
             isManaged = docCite.isManaged;
             CheckQuotes.SourceTexts.TryGetValue(docCite.shortText ?? string.Empty, out _source);
@@ -68,7 +69,7 @@ namespace Dakota.Common
             quoteRange.Select();
         }
 
-        private void Compare()
+        internal void Compare()
         {
             userQuote = _span.Text;
             CCForQuote = new ColorCodedQuote();
@@ -159,11 +160,15 @@ namespace Dakota.Common
         public string citationPin { get; set; }
         public List<string> suggestedCites { get; set; } = new List<string>();
 
-        /// <summary>Writes text over the cite in the active document.</summary>
+        internal Quotation Quotation { get; set; }
+
+        /// <summary>Writes text over the cite in the active document, then compares its quotation again.</summary>
         public void setWordCite(Application app, string text)
         {
             CiteEngine.WriteCite(app.ActiveDocument, CiteID, text);
             originalCite = text;
+            citationPin = CiteEngine.Parse(text)?.Pin ?? string.Empty;
+            Quotation.Compare();
         }
     }
 }

@@ -29,7 +29,8 @@ namespace Microsoft.Office.Interop.Word
 
         /// <summary>
         /// Replaces [start, end) with text. Offsets at or after the end shift by the change in length, offsets
-        /// inside the removed span move to its start; this holds for every live span of this story.
+        /// inside the removed span move to its start; this holds for every live span of this story, except that
+        /// text inserted at the end of a span stays outside it, as Word keeps it out of a bookmark.
         /// </summary>
         internal void Replace(int start, int end, string text)
         {
@@ -38,8 +39,9 @@ namespace Microsoft.Office.Interop.Word
             int delta = text.Length - (end - start);
             foreach (Span span in Document.LiveSpans(this))
             {
+                bool endsAtInsertion = start == end && span.End == start && span.Start < start;
                 span.Start = Shift(span.Start, start, end, delta);
-                span.End = Shift(span.End, start, end, delta);
+                if (!endsAtInsertion) span.End = Shift(span.End, start, end, delta);
             }
         }
 

@@ -76,13 +76,15 @@ namespace WordRake.Core.Windows
 
         private Selection Selection { get { return _document.ActiveWindow.Selection; } }
 
-        /// <summary>The first suggestion whose span holds the selection start.</summary>
+        /// <summary>
+        /// The suggestion whose span holds the selection start; of two adjacent ones, the one that starts there.
+        /// </summary>
         private Suggestion Current
         {
             get
             {
                 int start = Selection.Start;
-                return _store.Ordered().FirstOrDefault(s => s.Span.Start <= start && start <= s.Span.End);
+                return _store.Ordered().LastOrDefault(s => s.Span.Start <= start && start <= s.Span.End);
             }
         }
 

@@ -80,6 +80,11 @@ namespace Telbeno.Zalsatia.TaskPane.Tests
             Assert.Equal("Statutes:  | U.S. Federal: " + Adams + " | Cases: " + Smith, Shape(toa));
             Assert.Equal(new[] { "1" }, toa.get_toa_entry_pages("Cases", Smith));
             Assert.Throws<TableOfAuthorityException>(() => toa.AddTOAHeading(" "));
+
+            // Choosing a layout other than Custom lays the remaining entries out afresh.
+            toa.UpdatePreferences(Layout("CasesStatutes"), null);
+            Assert.False(toa.hasCustomTOALayout());
+            Assert.Equal("Cases: " + Adams + "; " + Smith, Shape(toa));
         }
 
         [Fact]
@@ -105,7 +110,10 @@ namespace Telbeno.Zalsatia.TaskPane.Tests
             Assert.True(new WordControl(_document).TOAExists(_document));
             toa.DeleteEntry(toa.TOA_List[0].Item2[0]);
             toa.InsertTOA();
+            toa.Analyze(Layout("CasesStatutes"), false, null);
 
+            // Analysing again finds no cites in the table's own lines (on page 2).
+            Assert.Equal(new[] { "1" }, toa.get_toa_entry_pages("Statutes", Statute));
             string table = "Cases\rSmith v. Jones, 1 U.S. 2 (1990)\t1, 2\rStatutes\r42 U.S.C. § 1983\t1\r";
             Assert.Equal(1, _document.TablesOfAuthorities.Count);
             Assert.Equal(table, _document.TablesOfAuthorities[1].Range.Text);

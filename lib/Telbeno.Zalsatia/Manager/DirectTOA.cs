@@ -97,6 +97,12 @@ namespace Telbeno.Zalsatia.Manager
         public void UpdatePreferences(string preferencesXml, object progress)
         {
             _layout = ReadLayout(preferencesXml);
+            // Choosing another layout than Custom drops the user's arrangement.
+            if (_layout != "Custom")
+            {
+                _isCustom = false;
+            }
+
             Build();
         }
 

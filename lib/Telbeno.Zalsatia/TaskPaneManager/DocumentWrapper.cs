@@ -50,7 +50,8 @@ namespace Telbeno.Zalsatia.TaskPaneManager
             }
 
             TaskPaneType kind = type == TaskPaneType.WordRake || type == TaskPaneType.WordRakeManager ? TaskPaneType.Navigate : type;
-            if (_pane != null && _paneKind == kind)
+            // A control that has hidden itself (the TOA pane after inserting the table) is replaced.
+            if (_pane != null && _paneKind == kind && _paneControl.Visibility == System.Windows.Visibility.Visible)
             {
                 _pane.Visible = true;
             }
