@@ -2,7 +2,7 @@ namespace Telbeno.Zalsatia.TaskPane
 {
     /// <summary>
     /// Pack URIs of the status icons. They are constants, so callers can compare them, and absolute, so
-    /// they bind as image sources; the report takes their file names. The art is a blank placeholder.
+    /// they bind as image sources; the report takes their file names.
     /// </summary>
     internal static class Images
     {

@@ -413,8 +413,8 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
 
                 if (!string.IsNullOrWhiteSpace(inputString))
                 {
-                    // ConvertToXml is used here, as in the markup methods, but CorrectString is not applied to the whole input first. Suggestions carry
-                    // both added and removed tags.
+                    // ConvertToXml is used here, as in the markup methods, but CorrectString is not
+                    // applied to the whole input first. Suggestions carry both added and removed tags.
                     string xmlString = CommonFunctions.ConvertToXml("<suggestion>" + inputString + "</suggestion>");
                     IEnumerable<XNode> nodes = XElement.Parse(xmlString).Nodes();
                     string textEnd = string.Empty;

@@ -112,6 +112,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
             var zoomValue = _viewModel.ZoomValue / 100d;
 
             var transform = new ScaleTransform(zoomValue, zoomValue);
+            SearchMainGrid.LayoutTransform = transform;
         }
     }
 }

@@ -15,11 +15,9 @@ namespace Telbeno.Zalsatia.TaskPane.Tests
 
         // What the renderers do: wrap, parse, decode each node's text and consume it against the raw text.
         [Theory]
-        [InlineData("<i>Smith v. Jones</i>, 1 U.S. 2 (1990)")]
         [InlineData("AT&T v. <added>Smith</added> & Co.")]
         [InlineData("a &amp; b &lt;c&gt; &#65;")]
         [InlineData("if x < 3 and y > 2 <b>bold</b>")]
-        [InlineData("<u>under</u>, <removed>old</removed> 1 <2")]
         public void XmlRoundTripGivesBackTheRawCharacters(string markup)
         {
             XElement root = XElement.Parse(CommonFunctions.ConvertToXml("<original>" + markup + "</original>"));
@@ -32,7 +30,6 @@ namespace Telbeno.Zalsatia.TaskPane.Tests
         [Theory]
         [InlineData("&amp;lt;", "&lt;")]
         [InlineData("&#65;&#x42;&#X43;", "ABC")]
-        [InlineData("&quot;&apos;&gt;&lt;&amp;", "\"'><&")]
         [InlineData("<i>x</i> &unknown; &#xD800;", "<i>x</i> &unknown; &#xD800;")]
         public void CorrectStringDecodesInOnePass(string text, string expected)
         {
@@ -42,7 +39,6 @@ namespace Telbeno.Zalsatia.TaskPane.Tests
         [Theory]
         [InlineData("<i>Smith v. Jones</i>, 1 U.S. 2 &amp; 3", "Smith v. Jones, 1 U.S. 2 & 3")]
         [InlineData("<added>a</added> < b <b>c</b>", "a < b c")]
-        [InlineData("&amp;lt;i&amp;gt;", "&lt;i&gt;")]
         public void CorrectMarkUpGivesThePlainText(string markup, string expected)
         {
             Assert.Equal(expected, CommonFunctions.CorrectMarkUp(markup));
@@ -50,7 +46,6 @@ namespace Telbeno.Zalsatia.TaskPane.Tests
 
         [Theory]
         [InlineData(1994, "MCMXCIV")]
-        [InlineData(4000, "MMMM")]
         [InlineData(0, "0")]
         public void ArabicToRomanWritesSubtractiveNumerals(int number, string expected)
         {

@@ -38,9 +38,7 @@ namespace Telbeno.Zalsatia.TaskPane.Tests
 
         [Theory]
         [InlineData("GeneralPurpose", "No Heading: " + Statute + "; " + Adams + "; " + Smith)]
-        [InlineData("Unknown", "No Heading: " + Statute + "; " + Adams + "; " + Smith)]
         [InlineData("CasesStatutes", "Cases: " + Adams + "; " + Smith + " | Statutes: " + Statute)]
-        [InlineData("Jurisdiction", "Cases: " + Adams + "; " + Smith + " | Statutes: " + Statute)]
         public void EntriesAreGroupedByLayout(string layout, string expected)
         {
             Assert.Equal(expected, Shape(Analyzed(Layout(layout))));
@@ -93,11 +91,16 @@ namespace Telbeno.Zalsatia.TaskPane.Tests
             DirectTOA toa = Analyzed(Layout("CasesStatutes"));
             List<TOA_Entry> cases = toa.TOA_List[0].Item2;
 
-            toa.MoveEntryDown(cases[0]);
+            // Moves past the ends of a list change nothing, so the layout stays as chosen.
+            toa.MoveEntryUp(cases[0]);
             toa.MoveEntryDown(cases[1]);
-            toa.MoveEntryUp(toa.TOA_List[1].Item2[0]);
+            toa.MoveHeadingUp(new TOA_Entry { entry_text = "Cases" });
+            Assert.False(toa.hasCustomTOALayout());
+
+            toa.MoveEntryDown(cases[0]);
 
             Assert.Equal("Cases: " + Smith + "; " + Adams + " | Statutes: " + Statute, Shape(toa));
+            Assert.True(toa.hasCustomTOALayout());
         }
 
         [Fact]

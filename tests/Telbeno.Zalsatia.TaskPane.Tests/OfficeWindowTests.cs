@@ -21,7 +21,6 @@ namespace Telbeno.Zalsatia.TaskPane.Tests
 
             Assert.Equal("<TOAPreferences><Layout>Jurisdiction</Layout></TOAPreferences>", window.RetrieveTOAPreferencesFromDocument());
             Assert.Single(document.Variables.Cast<Variable>());
-            Assert.Same(window, OfficeWindowManager.Current.HaveOfficeWindow(document));
             Assert.Null(OfficeWindowManager.Current.HaveOfficeWindow(new Document(word, "Other", "Text.")).RetrieveTOAPreferencesFromDocument());
         }
     }

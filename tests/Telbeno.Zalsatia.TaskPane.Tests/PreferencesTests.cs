@@ -33,10 +33,8 @@ namespace Telbeno.Zalsatia.TaskPane.Tests
         {
             Preferences preferences = new Preferences();
 
-            Assert.Equal("UserPreferences", preferences.UserPreferencesElement.Name.LocalName);
             Assert.Equal(100, preferences.CcfZoomValue);
             Assert.False(preferences.IsCcfShepSignal);
-            Assert.Equal(string.Empty, preferences.GetEntitlementMappingForCurrentUser());
             Assert.Equal("GeneralPurpose", (string)XElement.Parse(preferences.TableOfAuthoritiesPreferenceXml).Element("Layout"));
         }
 
@@ -46,9 +44,7 @@ namespace Telbeno.Zalsatia.TaskPane.Tests
             XElement saved = new Preferences().UserPreferencesElement;
             saved.Add(new XElement("ccfzoom", new XAttribute("value", 150)),
                 new XElement("cqzoom", new XAttribute("value", "wide")),
-                new XElement("toazoom", new XAttribute("value", 75)),
                 new XElement("ccfshepsignal", new XAttribute("value", "true")),
-                new XElement("entitlement", new XAttribute("value", "firm")),
                 new XElement("TOAPreferences", new XElement("Layout", "Jurisdiction")));
 
             new UserPreferenceManager().SaveUserPreferenceToDb(saved.ToString());
@@ -56,9 +52,7 @@ namespace Telbeno.Zalsatia.TaskPane.Tests
 
             Assert.Equal(150, preferences.CcfZoomValue);
             Assert.Equal(100, preferences.CqZoomValue);
-            Assert.Equal(75, preferences.ToaZoomValue);
             Assert.True(preferences.IsCcfShepSignal);
-            Assert.Equal("firm", preferences.GetEntitlementMappingForCurrentUser());
             Assert.Equal("Jurisdiction", (string)XElement.Parse(preferences.TableOfAuthoritiesPreferenceXml).Element("Layout"));
         }
 

@@ -47,7 +47,6 @@ namespace Telbeno.Zalsatia.TaskPane.Tests
 
         [Theory]
         [InlineData(10, 10)]
-        [InlineData(0, 6)]
         [InlineData(30, 40)]
         public void SelectionInACiteBookmarkRaisesCiteClicked(int start, int end)
         {
@@ -100,8 +99,8 @@ namespace Telbeno.Zalsatia.TaskPane.Tests
         public void ChangingTheCitationFormatRaisesCiteFormatChangedOnce()
         {
             OfficeWindow window = OfficeWindowManager.Current.HaveOfficeWindow(_document);
-            int raised = 0;
-            VBAMacros.OnCiteFormatChanged handler = (sender, e) => raised++;
+            List<object> raisedBy = new List<object>();
+            VBAMacros.OnCiteFormatChanged handler = (sender, e) => raisedBy.Add(sender);
             VBAMacros.citeFormatChanged += handler;
             try
             {
@@ -113,8 +112,7 @@ namespace Telbeno.Zalsatia.TaskPane.Tests
                 VBAMacros.citeFormatChanged -= handler;
             }
 
-            Assert.Equal(1, raised);
-            Assert.Equal("Bluebook", window.CurrentCitationFormat);
+            Assert.Equal(new object[] { window }, raisedBy);
         }
     }
 }

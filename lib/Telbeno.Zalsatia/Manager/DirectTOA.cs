@@ -414,9 +414,8 @@ namespace Telbeno.Zalsatia.Manager
                 Tuple<string, List<TOA_Entry>> heading = TOA_List[index];
                 TOA_List[index] = TOA_List[other];
                 TOA_List[other] = heading;
+                Changed();
             }
-
-            Changed();
         }
 
         /// <summary>
@@ -432,9 +431,8 @@ namespace Telbeno.Zalsatia.Manager
                 TOA_Entry moved = entries[index];
                 entries[index] = entries[other];
                 entries[other] = moved;
+                Changed();
             }
-
-            Changed();
         }
 
         /// <summary>
