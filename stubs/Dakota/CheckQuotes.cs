@@ -1,6 +1,6 @@
 // Stand-in for the Dakota citation engine: the Check Quotes entry point. It finds quoted passages followed
-// by a cite in the same paragraph and compares them with the source texts held in SourceTexts (there is
-// no server; the store is empty unless a test fills it).
+// by a cite in the same paragraph and compares them with the source texts of the folder that
+// DAKOTA_SOURCES names (see SourceFolder; there is no server).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,9 +21,6 @@ namespace Dakota.ClientFunctionality
         {
             _doc = doc;
         }
-
-        /// <summary>Source texts by the cite's shortText (a short form uses its parent's).</summary>
-        public static Dictionary<string, string> SourceTexts { get; } = new Dictionary<string, string>();
 
         /// <summary>Scans cites, then finds and compares the quotations; isNewDoc has no effect.</summary>
         public void Initialize(object progress, bool isNewDoc)

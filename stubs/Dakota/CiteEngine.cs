@@ -1,6 +1,7 @@
 // Stand-in for the Dakota citation engine: the internal model shared by every Dakota type. It recognises
 // cites by three plain patterns (case, statute, short form), marks them with DT_<n> bookmarks in the main
-// story, and keeps per-document state in memory. It does not rebuild the real engine.
+// story, keeps per-document state in memory, and reads citator signals from the folder that DAKOTA_SOURCES
+// names (see SourceFolder). It does not rebuild the real engine.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,9 +46,11 @@ namespace Dakota.ClientFunctionality
         internal const string CitePrefix = "DT_", IgnorePrefix = "DT_Ignore_", QuotePrefix = "CQ_Confirmed_";
 
         private const string Sp = @"[ \t]+", Os = @"[ \t]*";
-        // A party word is capitalised; an introductory signal is not part of the case name.
+        // A party word is capitalised; an introductory signal is not part of the case name. Lowercase joining
+        // words may stand between party words, never first or last.
         private const string Word = @"(?!(?:See|Also|But|Cf|Accord|Contra|Compare|In|Under|Following|Unlike|As|Per|Citing|Quoting)\b)[A-Z][\w'&.\-]*";
-        private const string Party = Word + "(?:" + Sp + Word + ")*";
+        private const string Join = @"(?:of|the|and|for|ex" + Sp + @"rel\.)" + Sp;
+        private const string Party = Word + "(?:" + Sp + "(?:" + Join + ")*" + Word + ")*";
         private const string Pinpoint = @"\d+(?:[-–]\d+)?";
         private const string Case = @"(?<![\w'&.\-])(?<p1>" + Party + ")" + Sp + @"(?<v>vs?\.?)" + Sp + "(?<p2>" + Party + ")"
             + "(?:" + Os + "," + Os + "|" + Sp + @")(?<vol>\d+)" + Sp + @"(?<rep>[A-Za-z][A-Za-z0-9.]*(?:" + Sp + "[A-Za-z0-9][A-Za-z0-9.]*)*?)"
@@ -61,6 +64,7 @@ namespace Dakota.ClientFunctionality
         private static readonly Regex ScanPattern = new Regex(Any);
         private static readonly Regex WholePattern = new Regex(@"\A(?:" + Any + @")\z");
         private static readonly Regex Spaces = new Regex(@"[ \t]+");
+        private static readonly Regex TrailingPin = new Regex(@"(?<![\w.])at" + Sp + "(?<pin>" + Pinpoint + @")\z");
         private static readonly ConditionalWeakTable<Document, DocState> States = new ConditionalWeakTable<Document, DocState>();
 
         internal static DocState State(Document doc)
@@ -242,8 +246,9 @@ namespace Dakota.ClientFunctionality
                 if (cite.Parsed == null && state != null && state.ParentOverride != null && state.ParentOverride != "none")
                 {
                     // A short form given another parent is written "<party>, <volume> <reporter> at <pin>", which
-                    // no pattern reads: it stays a short form of that parent.
+                    // no pattern reads: it stays a short form of that parent, with its pinpoint.
                     cite.Parsed = new ParsedCite { Kind = CiteKind.ShortForm, Corrected = cite.fullText, Markup = cite.fullText };
+                    cite.Parsed.Pin = TrailingPin.Match(cite.fullText.Trim()).Groups["pin"].Value;
                 }
                 if (cite.Parsed == null)
                 {
@@ -267,6 +272,14 @@ namespace Dakota.ClientFunctionality
                 }
                 cite.shortText = cite.refers_to.shortText;
                 SetCorrectness(cite);
+            }
+            foreach (DocToolsCite cite in cites.Where(c => c.Parsed != null && !c.isUnknown))
+            {
+                if (SourceFolder.TryReadSignal(cite.shortText, out int signal, out string link))
+                {
+                    cite.CiteShepSignal = signal;
+                    cite.CiteShepSignalLink = link;
+                }
             }
             return cites;
         }

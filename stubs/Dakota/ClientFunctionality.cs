@@ -532,17 +532,20 @@ namespace Dakota.ClientFunctionality
         }
     }
 
-    /// <summary>Interprets CiteShepSignal codes; the stand-in knows none.</summary>
+    /// <summary>Interprets CiteShepSignal codes: a small fixed table; an unknown code has no title and no image.</summary>
     public static class SignalList
     {
+        private static readonly string[] Titles = { "Positive treatment", "Cautionary treatment", "Negative treatment" };
+
+        /// <summary>The blank placeholder image shipped beside the assemblies, relative to their folder.</summary>
         public static string GetImageLocation(int signal)
         {
-            return string.Empty;
+            return GetTitle(signal).Length == 0 ? string.Empty : System.IO.Path.Combine("Signals", "Signal" + signal + ".png");
         }
 
         public static string GetTitle(int signal)
         {
-            return string.Empty;
+            return signal >= 1 && signal <= Titles.Length ? Titles[signal - 1] : string.Empty;
         }
     }
 }

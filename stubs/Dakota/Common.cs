@@ -1,6 +1,6 @@
-// Stand-in for the Dakota citation engine: quotations, their colour-coded comparison with the source text,
-// and the word-level longest common subsequence the stand-in compares with. Plain in-memory rules; it does
-// not rebuild the real engine.
+// Stand-in for the Dakota citation engine: quotations, their colour-coded comparison with the source text
+// read from the folder that DAKOTA_SOURCES names, and the word-level longest common subsequence the
+// stand-in compares with. Plain rules; it does not rebuild the real engine.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -35,7 +35,8 @@ namespace Dakota.Common
                 Quotation = this,
             };
             isManaged = docCite.isManaged;
-            CheckQuotes.SourceTexts.TryGetValue(docCite.shortText ?? string.Empty, out _source);
+            // The source is read by the cite's shortText (a short form uses its parent's).
+            _source = SourceFolder.SourceText(docCite.shortText);
             Compare();
         }
 

@@ -53,13 +53,9 @@ namespace Microsoft.Office.Core
 
         public bool Visible { get; set; }
 
-        /// <summary>Stand-in only: true once Delete was called.</summary>
-        public bool Deleted { get; private set; }
-
         public void Delete()
         {
             Visible = false;
-            Deleted = true;
         }
     }
 }

@@ -23,12 +23,9 @@ namespace Microsoft.Office.Interop.Outlook
 
         public string HTMLBody { get; set; }
 
-        /// <summary>Stand-in only: true once Display was called.</summary>
-        public bool Displayed { get; private set; }
-
+        /// <summary>Shows nothing: the stand-in has no window.</summary>
         public void Display(object Modal)
         {
-            Displayed = true;
         }
     }
 }

@@ -11,7 +11,7 @@ namespace Microsoft.Office.Interop.Word
 
         public Application Application { get { return (Application)this; } }
 
-        /// <summary>The document constructed last; null after Quit.</summary>
+        /// <summary>The document constructed or selected in last; null after Quit.</summary>
         public Document ActiveDocument { get; private set; }
 
         public Selection Selection { get { return ActiveDocument == null ? null : ActiveDocument.ActiveWindow.Selection; } }
@@ -35,8 +35,10 @@ namespace Microsoft.Office.Interop.Word
             ActiveDocument = document;
         }
 
-        internal void RaiseSelectionChange(Selection selection)
+        /// <summary>Selecting in a document's window makes that document the active one, then raises the event.</summary>
+        internal void RaiseSelectionChange(Document document, Selection selection)
         {
+            ActiveDocument = document;
             WindowSelectionChange?.Invoke(selection);
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for the Microsoft Word interop API (Microsoft.Office.Interop.Word): bookmarks, footnotes,
+// Stand-in for the Microsoft Word interop API (Microsoft.Office.Interop.Word): bookmarks, footnotes (none),
 // variables and tables of authorities. Plain in-memory behaviour, no COM.
 using System;
 using System.Collections;
@@ -23,8 +23,7 @@ namespace Microsoft.Office.Interop.Word
         {
             IEnumerable<Bookmark> marks = _document.BookmarkList;
             if (_within != null) marks = marks.Where(b => _within.Overlaps(b.Span));
-            return marks.OrderBy(b => b.Span.Story.Footnote == null ? -1 : _document.FootnoteList.IndexOf(b.Span.Story.Footnote))
-                .ThenBy(b => b.Span.Start).ToList().GetEnumerator();
+            return marks.OrderBy(b => b.Span.Start).ToList().GetEnumerator();
         }
 
         /// <summary>Adds the bookmark over the range, replacing any bookmark of the same name.</summary>
@@ -62,12 +61,10 @@ namespace Microsoft.Office.Interop.Word
 
     public class Footnotes : IEnumerable
     {
-        private readonly _Document _document;
         private readonly List<Footnote> _notes;
 
-        internal Footnotes(_Document document, List<Footnote> notes)
+        internal Footnotes(List<Footnote> notes)
         {
-            _document = document;
             _notes = notes;
         }
 
@@ -77,31 +74,16 @@ namespace Microsoft.Office.Interop.Word
         {
             return _notes.GetEnumerator();
         }
-
-        /// <summary>Adds a footnote with its own text, referenced at Range.End; no character is inserted.</summary>
-        public Footnote Add(Range Range, string Text)
-        {
-            Footnote note = new Footnote(_document, _document.NewSpan(_document.MainStory, Range.End, Range.End), Text);
-            _document.FootnoteList.Add(note);
-            return note;
-        }
     }
 
+    /// <summary>A footnote; the stand-in holds none.</summary>
     public class Footnote
     {
-        private readonly _Document _document;
-        private readonly Story _story;
-
-        internal Footnote(_Document document, Span reference, string text)
+        private Footnote()
         {
-            _document = document;
-            Reference = reference;
-            _story = new Story(document, text, this);
         }
 
-        internal Span Reference { get; }
-
-        public Range Range { get { return new Range(_document.NewSpan(_story, 0, _story.Text.Length)); } }
+        public Range Range { get; }
     }
 
     public class Variables : IEnumerable

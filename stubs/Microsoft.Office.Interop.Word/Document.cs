@@ -10,20 +10,19 @@ namespace Microsoft.Office.Interop.Word
     {
         private readonly List<WeakReference<Span>> _spans = new List<WeakReference<Span>>();
         internal readonly List<Bookmark> BookmarkList = new List<Bookmark>();
-        internal readonly List<Footnote> FootnoteList = new List<Footnote>();
-        internal readonly List<Section> SectionList = new List<Section>();
         internal readonly List<Variable> VariableList = new List<Variable>();
         internal readonly List<TableOfAuthorities> TableList = new List<TableOfAuthorities>();
 
         internal _Document(Application application, string name, string text)
         {
             Application = application;
-            MainStory = new Story(this, text, null);
-            SectionList.Add(new Section(NewSpan(MainStory, 0, 0)));
+            MainStory = new Story(this, text);
             ActiveWindow = new Window(name, new Selection(this, NewSpan(MainStory, 0, 0)));
         }
 
         internal Story MainStory { get; }
+
+        internal Section Section { get; } = new Section();
 
         public Application Application { get; }
 
@@ -41,10 +40,6 @@ namespace Microsoft.Office.Interop.Word
         }
 
         public Bookmarks Bookmarks { get { return new Bookmarks(this, null); } }
-
-        public Footnotes Footnotes { get { return new Footnotes(this, FootnoteList.OrderBy(f => f.Reference.Start).ToList()); } }
-
-        public Sections Sections { get { return new Sections(this, OrderedSections()); } }
 
         public Variables Variables { get { return new Variables(this); } }
 
@@ -64,17 +59,6 @@ namespace Microsoft.Office.Interop.Word
             {
                 if (reference.TryGetTarget(out Span span) && span.Story == story) yield return span;
             }
-        }
-
-        internal List<Section> OrderedSections()
-        {
-            return SectionList.OrderBy(s => s.StartSpan.Start).ToList();
-        }
-
-        /// <summary>The last section whose start is at or before the main-text position.</summary>
-        internal Section SectionAt(int position)
-        {
-            return OrderedSections().Last(s => s.StartSpan.Start <= position);
         }
 
         /// <summary>1 + the number of page breaks before the main-text position.</summary>
@@ -144,16 +128,8 @@ namespace Microsoft.Office.Interop.Word
 
         public Bookmarks Bookmarks { get { return Range.Bookmarks; } }
 
-        public Footnotes Footnotes
-        {
-            get
-            {
-                List<Footnote> notes = Span.Start == Span.End || Span.Story.Footnote != null
-                    ? new List<Footnote>()
-                    : _document.FootnoteList.Where(f => Span.Start <= f.Reference.Start && f.Reference.Start < Span.End).OrderBy(f => f.Reference.Start).ToList();
-                return new Footnotes(_document, notes);
-            }
-        }
+        /// <summary>Always empty: the stand-in holds no footnotes.</summary>
+        public Footnotes Footnotes { get { return new Footnotes(new List<Footnote>()); } }
 
         public WdSelectionType Type { get { return Span.Start == Span.End ? WdSelectionType.wdSelectionIP : WdSelectionType.wdSelectionNormal; } }
 
@@ -175,7 +151,7 @@ namespace Microsoft.Office.Interop.Word
             {
                 moved = 0;
             }
-            _document.Application.RaiseSelectionChange(this);
+            _document.Application.RaiseSelectionChange((Document)_document, this);
             return moved;
         }
 
@@ -184,7 +160,7 @@ namespace Microsoft.Office.Interop.Word
             Span.Story = span.Story;
             Span.Start = span.Start;
             Span.End = span.End;
-            _document.Application.RaiseSelectionChange(this);
+            _document.Application.RaiseSelectionChange((Document)_document, this);
         }
     }
 }

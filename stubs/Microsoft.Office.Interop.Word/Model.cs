@@ -6,26 +6,19 @@ using System.Collections.Generic;
 
 namespace Microsoft.Office.Interop.Word
 {
-    /// <summary>A text story: the main text of a document or the text of one footnote.</summary>
+    /// <summary>A text story: the main text of a document.</summary>
     internal sealed class Story
     {
-        internal Story(_Document document, string text, Footnote footnote)
+        internal Story(_Document document, string text)
         {
             Document = document;
             Text = text ?? string.Empty;
-            Footnote = footnote;
         }
 
         internal _Document Document { get; }
         internal string Text { get; private set; }
-        /// <summary>The footnote this story belongs to; null for the main story.</summary>
-        internal Footnote Footnote { get; }
-
-        /// <summary>The main-text position used for pages and sections.</summary>
-        internal int MainPosition(int position)
-        {
-            return Footnote == null ? position : Footnote.Reference.Start;
-        }
+        /// <summary>The struck-through parts of the text, live spans kept through edits.</summary>
+        internal List<Span> Struck { get; } = new List<Span>();
 
         /// <summary>
         /// Replaces [start, end) with text. Offsets at or after the end shift by the change in length, offsets

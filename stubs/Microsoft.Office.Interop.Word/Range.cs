@@ -1,6 +1,7 @@
 // Stand-in for the Microsoft Word interop API (Microsoft.Office.Interop.Word): ranges, find and font.
 // Plain in-memory behaviour, no COM.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace Microsoft.Office.Interop.Word
@@ -42,7 +43,7 @@ namespace Microsoft.Office.Interop.Word
             }
         }
 
-        public Font Font { get { return new Font(); } }
+        public Font Font { get { return new Font(Span); } }
 
         public Find Find { get { return new Find(this); } }
 
@@ -56,35 +57,16 @@ namespace Microsoft.Office.Interop.Word
 
         public Bookmarks Bookmarks { get { return new Bookmarks(Doc, Span); } }
 
-        /// <summary>The sections holding any position from Start to the active-end character.</summary>
-        public Sections Sections
-        {
-            get
-            {
-                int first = Span.Story.MainPosition(Span.Start);
-                int last = Span.Story.MainPosition(ActiveEnd);
-                Section from = Doc.SectionAt(first);
-                Section to = Doc.SectionAt(last);
-                var ordered = Doc.OrderedSections();
-                return new Sections(Doc, ordered.Skip(ordered.IndexOf(from)).Take(ordered.IndexOf(to) - ordered.IndexOf(from) + 1).ToList());
-            }
-        }
+        /// <summary>The document's one section.</summary>
+        public Sections Sections { get { return new Sections(new List<Section> { Doc.Section }); } }
 
         private int ActiveEnd { get { return Span.End > Span.Start ? Span.End - 1 : Span.Start; } }
 
-        /// <summary>
-        /// Only wdActiveEndAdjustedPageNumber: the page of the active-end character, counted from the start
-        /// number of the nearest section at or before it that restarts numbering.
-        /// </summary>
+        /// <summary>Only wdActiveEndAdjustedPageNumber: the page of the active-end character.</summary>
         public int get_Information(WdInformation Type)
         {
             if (Type != WdInformation.wdActiveEndAdjustedPageNumber) throw new NotSupportedException("The Word stand-in answers only wdActiveEndAdjustedPageNumber.");
-            int position = Span.Story.MainPosition(ActiveEnd);
-            int page = Doc.PageAt(position);
-            Section restart = Doc.OrderedSections()
-                .Where(s => s.StartSpan.Start <= position && s.Settings.RestartNumberingAtSection)
-                .LastOrDefault();
-            return restart == null ? page : restart.Settings.StartingNumber + page - Doc.PageAt(restart.StartSpan.Start);
+            return Doc.PageAt(ActiveEnd);
         }
     }
 
@@ -120,9 +102,38 @@ namespace Microsoft.Office.Interop.Word
         }
     }
 
+    /// <summary>The font of a range; the stand-in keeps struck-through text and no other formatting.</summary>
     public class Font
     {
-        /// <summary>0 (False): the stand-in keeps no formatting.</summary>
-        public int StrikeThrough { get { return 0; } }
+        private readonly Span _span;
+
+        internal Font(Span span)
+        {
+            _span = span;
+        }
+
+        /// <summary>
+        /// -1 (True) when the range lies inside struck-through text, else 0 (False). Setting a value other than 0
+        /// strikes the range through; setting 0 clears it from the range.
+        /// </summary>
+        public int StrikeThrough
+        {
+            get
+            {
+                return _span.Story.Struck.Any(s => s.Start <= _span.Start && _span.End <= s.End && s.Start < s.End) ? -1 : 0;
+            }
+            set
+            {
+                Story story = _span.Story;
+                int start = _span.Start, end = _span.End;
+                foreach (Span struck in story.Struck.Where(s => s.Start < end && start < s.End).ToList())
+                {
+                    story.Struck.Remove(struck);
+                    if (struck.Start < start) story.Struck.Add(story.Document.NewSpan(story, struck.Start, start));
+                    if (end < struck.End) story.Struck.Add(story.Document.NewSpan(story, end, struck.End));
+                }
+                if (value != 0) story.Struck.Add(story.Document.NewSpan(story, start, end));
+            }
+        }
     }
 }

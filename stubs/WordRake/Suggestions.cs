@@ -1,5 +1,6 @@
 // Stand-in for the WordRake suggestion engine (WordRake.Core): rakes a document's text for a fixed list of
-// wordy phrases, keeps the suggestions in memory, and writes a replacement into the document on Accept.
+// wordy phrases, strikes each through in the document, keeps the suggestions in memory, and writes a
+// replacement into the document on Accept.
 // Not the real engine, which works against a server.
 using System.Collections.Generic;
 using System.Linq;
@@ -96,19 +97,22 @@ namespace WordRake.Core.Windows
         {
             Suggestion current = Current;
             if (current == null) return;
+            _store.Remove(current);
             current.Span.Text = current.Replacement;
-            _store.Items.Remove(current);
         }
 
         public void Reject()
         {
             Suggestion current = Current;
-            if (current != null) _store.Items.Remove(current);
+            if (current != null) _store.Remove(current);
         }
 
         public void RejectAll()
         {
-            _store.Items.Clear();
+            foreach (Suggestion suggestion in _store.Ordered())
+            {
+                _store.Remove(suggestion);
+            }
         }
 
         /// <summary>Selects the first suggestion starting at or after the selection end, wrapping to the first.</summary>
@@ -194,7 +198,7 @@ namespace WordRake.Core.Documents
             @"\b(" + string.Join("|", Replacements.Keys.OrderByDescending(k => k.Length).Select(Regex.Escape)) + @")\b",
             RegexOptions.IgnoreCase);
 
-        /// <summary>Rakes the document text once, left to right, longest phrase first, without overlaps.</summary>
+        /// <summary>Rakes the document text once, left to right, longest phrase first, without overlaps, and strikes each phrase through.</summary>
         internal SuggestionStore(Document document)
         {
             string text = document.Content.Text;
@@ -211,10 +215,18 @@ namespace WordRake.Core.Documents
                     replacement = char.ToUpperInvariant(replacement[0]) + replacement.Substring(1);
                 }
                 Items.Add(new Suggestion(document, match.Index, end, replacement));
+                Items[Items.Count - 1].Span.Font.StrikeThrough = -1;
             }
         }
 
         internal List<Suggestion> Items { get; } = new List<Suggestion>();
+
+        /// <summary>Drops the suggestion and clears its strikethrough.</summary>
+        internal void Remove(Suggestion suggestion)
+        {
+            suggestion.Span.Font.StrikeThrough = 0;
+            Items.Remove(suggestion);
+        }
 
         internal List<Suggestion> Ordered()
         {
