@@ -351,7 +351,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
             // strikethrough, as after edits that shift positions.
             if (CurrentEntry.TextRange.Text == null
                 || !CurrentEntry.TextRange.Text.Equals(CurrentEntry.Entry)
-                || CurrentEntry.TextRange.Font.StrikeThrough <= 0)
+                || CurrentEntry.TextRange.Font.StrikeThrough == 0)
             {
                 CorrectSelectionRange();
             }
