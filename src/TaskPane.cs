@@ -209,14 +209,14 @@ namespace Telbeno.Zalsatia.TaskPane
         /// <returns></returns>
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            Quotation currentQuotation = (Quotation)values[0];
-            bool isSuccess = System.Convert.ToBoolean(values[1].ToString());
-            string message = values[2].ToString();
             string strValue = string.Empty;
             FlowDocument doc = new FlowDocument();
             Paragraph p = new Paragraph();
             try
             {
+                Quotation currentQuotation = (Quotation)values[0];
+                bool isSuccess = System.Convert.ToBoolean(values[1].ToString());
+                string message = values[2].ToString();
                 List<ColorCodedResult> colorCodedResultItems = null;
                 strValue = currentQuotation.caseTextForQuote;
                 colorCodedResultItems = currentQuotation.CCForQuote.ccrCaseText;

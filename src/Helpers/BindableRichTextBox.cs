@@ -17,7 +17,7 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
             // is overwritten on the next read.
             get
             {
-                text = ReturnCompleteText(Document);
+                text = ReturnCompleteText(base.Document);
                 return text;
             }
             set

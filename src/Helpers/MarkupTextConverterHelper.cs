@@ -505,11 +505,15 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                                         {
                                             htmlPlaceHolder.Style = resourceStyles["RunStyleGreen"] as Style;
                                         }
+                                        else if (innerCompareString.Contains(startRemoved))
+                                        {
+                                            htmlPlaceHolder.Style = resourceStyles["RunStyleRed"] as Style;
+                                        }
 
                                         // Child text uses the same tag stripping as the outer
                                         // path, so its length matches the remainder being
                                         // consumed.
-                                        string innerString = innerCompareString.Replace(textStart, string.Empty).Replace(textEnd, string.Empty).Replace("<b>", string.Empty).Replace("</b>", string.Empty).Replace(startAdded, string.Empty).Replace(endAdded, string.Empty);
+                                        string innerString = innerCompareString.Replace(textStart, string.Empty).Replace(textEnd, string.Empty).Replace("<b>", string.Empty).Replace("</b>", string.Empty).Replace(startAdded, string.Empty).Replace(endAdded, string.Empty).Replace(startRemoved, string.Empty).Replace(endRemoved, string.Empty);
                                         innerString = CommonFunctions.CorrectString(innerString);
 
                                         // Child runs follow the same leading-space rule as whole
@@ -766,8 +770,12 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                                         {
                                             htmlPlaceHolder.Style = resourceStyles["RunStyleGreen"] as Style;
                                         }
+                                        else if (innerCompareString.Contains(startRemoved))
+                                        {
+                                            htmlPlaceHolder.Style = resourceStyles["RunStyleRed"] as Style;
+                                        }
 
-                                        string innerString = innerCompareString.Replace(textStart, string.Empty).Replace(textEnd, string.Empty).Replace("<b>", string.Empty).Replace("</b>", string.Empty).Replace(startAdded, string.Empty).Replace(endAdded, string.Empty);
+                                        string innerString = innerCompareString.Replace(textStart, string.Empty).Replace(textEnd, string.Empty).Replace("<b>", string.Empty).Replace("</b>", string.Empty).Replace(startAdded, string.Empty).Replace(endAdded, string.Empty).Replace(startRemoved, string.Empty).Replace(endRemoved, string.Empty);
                                         innerString = CommonFunctions.CorrectString(innerString);
 
                                         if (storedInputString[0].Equals(' '))

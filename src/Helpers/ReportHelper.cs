@@ -354,7 +354,7 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                     if (qvm.SuggestionVisibility == SuggestionVisibility.Show)
                     {
                         string colorCodedData = string.Empty;
-                        List<ColorCodedResult> colorCodedResults = qvm.Quotation.CCForQuote.ccrCaseText;
+                        List<ColorCodedResult> colorCodedResults = qvm.Quotation?.CCForQuote.ccrCaseText;
                         if (colorCodedResults != null)
                         {
                             // Each lexeme is trimmed, encoded and prefixed with a space, so the
@@ -410,7 +410,7 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                 htmlTableBuilder.Append("<table width=\"90%\" style=\"table-layout:fixed;\">");
                 foreach (TOAEntryViewModel toaEnt in _viewModel.TOAEntries)
                 {
-                    htmlTableBuilder.Append("<tr style=\"padding-top:15px;padding-bottom:{0}\">");
+                    htmlTableBuilder.Append("<tr style=\"padding-top:15px;padding-bottom:0px\">");
 
                     if (toaEnt.IsHeading)
                     {

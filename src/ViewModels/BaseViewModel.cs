@@ -92,10 +92,12 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
                 string msg = TaskPaneResources.InvalidPropertyName + propertyName;
 
                 // ThrowOnInvalidPropertyName has a private setter and nothing here sets it, so it
-                // stays false unless a subclass overrides the getter; without that the bad name is
-                // silently ignored.
+                // stays false unless a subclass overrides the getter; without that the bad name
+                // fails a debug assertion.
                 if (ThrowOnInvalidPropertyName)
                     throw new Exception(msg);
+                else
+                    Debug.Fail(msg);
             }
         }
 

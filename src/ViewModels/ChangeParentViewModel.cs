@@ -342,8 +342,8 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
 
         /// <summary>
         /// Parameter is dynamic and receives the progress view model, not the form. DoEvents lets
-        /// the dialog repaint between steps. Exceptions are logged and swallowed here, so
-        /// ChangeParent's error dialog never sees them.
+        /// the dialog repaint between steps. Exceptions are logged and passed on to
+        /// ChangeParent, which shows its error dialog.
         /// </summary>
         private void PerformChangeParent(dynamic progressScreen)
         {
@@ -368,6 +368,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
             catch (Exception ex)
             {
                 AddInTrace.WriteException(ex);
+                throw;
             }
         }
 

@@ -1071,10 +1071,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
             if (!string.IsNullOrEmpty(SelectedCitation.ModifiedCitationText) && !string.IsNullOrEmpty(SelectedCitation.SelectedSuggestion))
             {
                 string metadata = string.Empty;
-                using (var ccfObj = CheckCiteFormat)
-                {
-                    metadata = ccfObj.MarkUpDifferences(SelectedCitation.SelectedSuggestion, SelectedCitation.ModifiedCitationText);
-                }
+                metadata = CheckCiteFormat.MarkUpDifferences(SelectedCitation.SelectedSuggestion, SelectedCitation.ModifiedCitationText);
                 SelectedCitation.CitationOriginalText = metadata;
                 SelectedCitation.EditedCitationText = metadata;
                 SelectedCitation.CheckCurrent = false;
@@ -1406,12 +1403,12 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
         {
             InstrumentationService.Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(NetInsightResources.CheckCiteFormat, NetInsightResources.GetSuggestedDocumentText, OfficeAppType.Document.ToString(), null, null, null, null, NetInsightResources.GetSuggestedDocumentClickedCite+ SelectedCitation.ShortText));
             // PermLinkSearchContext is a format string whose {0} takes the encoded short text, and
-            // the result is appended to the research home page. UrlPathEncode escapes spaces as
+            // the result is appended to the research home page. EscapeDataString escapes spaces as
             // %20, so "12 F.3d 34" becomes "12%20F.3d%2034". Process.Start hands the URL to the
             // system's default handler.
             string Path = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("PermLinkSearchContext");
 
-            string Searchfor = HttpUtility.UrlPathEncode(SelectedCitation.ShortText);
+            string Searchfor = Uri.EscapeDataString(SelectedCitation.ShortText);
             string SearchForDocument = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("ResearchBrowserHomePage") + string.Format(Path, Searchfor);
 
             Process.Start(SearchForDocument);

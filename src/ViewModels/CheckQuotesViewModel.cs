@@ -418,9 +418,9 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
         public string OpenSuggestedDocumentInResearchBrowser()
         {
             Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(NetInsightResources.CheckQuotes, NetInsightResources.GetSuggestedDocumentText, OfficeAppType.Word.ToString(), null, null, null, null, NetInsightResources.GetSuggestedDocumentClickedQuote + this.SelectedQuotation.Quotation.cite.tabName));
-            // The tab name is path-encoded into the configured search format, and the pin is
+            // The tab name is escaped into the configured search format, and the pin is
             // appended after it with a comma and a space.
-            string url = string.Format(TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("PermLinkSearchContext"), HttpUtility.UrlPathEncode(this.SelectedQuotation.Quotation.cite.tabName)) + string.Format(", {0}", this.SelectedQuotation.Quotation.cite.citationPin);
+            string url = string.Format(TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("PermLinkSearchContext"), Uri.EscapeDataString(this.SelectedQuotation.Quotation.cite.tabName)) + string.Format(", {0}", this.SelectedQuotation.Quotation.cite.citationPin);
             url = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("ResearchBrowserHomePage") + url;
             return url;
         }
@@ -434,7 +434,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
                 // The user's text is wrapped in double quotes, so the search treats it as one
                 // phrase.
                 string parameter = "\"" + this.SelectedQuotation.Quotation.userQuote + "\"";
-                string tabScript = string.Format(TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("PermLinkSearchContext"), HttpUtility.UrlPathEncode(parameter));
+                string tabScript = string.Format(TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("PermLinkSearchContext"), Uri.EscapeDataString(parameter));
 
                 url += tabScript;
                 // URLs of 2083 characters or more are cut to 2082. A 2100-character URL, for

@@ -861,11 +861,11 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
                         alteredEntry = alteredEntry + sboldItalicEntry;
                         if (alteredEntry.Contains(italicsBegin) || alteredEntry.Contains(underLineBegin) || alteredEntry.Contains(added))
                         {
-                            // Re-queues the unwrapped text so nested lower-priority tags are
-                            // removed in the next pass. Example: "<b><i>x</i></b>" loses its inner
-                            // tags in the bold branch, but "<i><u>x</u></i>" needs a second pass
-                            // to drop the underline.
-                            entry = sboldItalicEntry + entry;
+                            // Re-queues the text collected so far, the unwrapped run included, so
+                            // lower-priority tags are removed in the next pass. Example:
+                            // "<b><i>x</i></b>" loses its inner tags in the bold branch, but
+                            // "<i><u>x</u></i>" needs a second pass to drop the underline.
+                            entry = alteredEntry + entry;
                             alteredEntry = string.Empty;
                         }
                     }
@@ -971,10 +971,9 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
                                         alteredString = XElement.Parse(currentElement).Value;
                                         if (!string.IsNullOrWhiteSpace(alteredString))
                                         {
-                                            // Each entry is "plain;formatted". This relies on the
-                                            // plain text containing no ';', because the split
-                                            // below takes only parts 0 and 1.
-                                            textFormat.Add(alteredString + ";" + formatingBegin + alteredString + formatingEnd);
+                                            // Each entry is "plain\0formatted"; cite text holds no
+                                            // '\0', so the split below gives both parts whole.
+                                            textFormat.Add(alteredString + "\0" + formatingBegin + alteredString + formatingEnd);
                                         }
                                     }
                                 }
@@ -985,8 +984,8 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
                                 {
                                     foreach (string format in textFormat)
                                     {
-                                        string replacingText = format.Split(new char[] { ';' })[0];
-                                        string replacedText = format.Split(new char[] { ';' })[1];
+                                        string replacingText = format.Split(new char[] { '\0' })[0];
+                                        string replacedText = format.Split(new char[] { '\0' })[1];
                                         // The replacement is skipped when the formatted form is
                                         // already present. This stops a second wrap when the same
                                         // text occurs in two formatted runs.
@@ -1018,7 +1017,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
                     this.ParentCitation = new CitationViewModel(cite.refers_to);
                 }
                 // Check if Short Form Citation
-                else if (cite.fullText.Contains("Id", System.StringComparison.OrdinalIgnoreCase))
+                else if (System.Text.RegularExpressions.Regex.IsMatch(cite.fullText, @"\bId\.", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
                 {
                     this.ShowChangeParentLink = System.Windows.Visibility.Visible;
 

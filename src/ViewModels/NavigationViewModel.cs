@@ -277,11 +277,11 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
             }
             else if (WRMatches.Count > 0 && !document.Application.Selection.Text.Equals(string.Empty))
             {
-                // Prefers a match with the same text that starts after the selection start, then
-                // falls back to the first match ending at or after it; both can yield null.
+                // Prefers a match with the same text that starts at or after the selection start,
+                // then falls back to the first match ending at or after it; both can yield null.
                 DocumentSelectionWRNavigationEntry =
                         (from match in WRMatches
-                         where match.Entry.Equals(document.Application.Selection.Text) && match.Start > document.Application.Selection.Range.Start
+                         where match.Entry.Equals(document.Application.Selection.Text) && match.Start >= document.Application.Selection.Range.Start
                          select match).FirstOrDefault();
 
                 if (DocumentSelectionWRNavigationEntry == null)

@@ -563,7 +563,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
             researchBrowserHomePage = researchBrowserHomePage + permLinkContext;
             // Throws if the configured URL is not absolute or the pattern is malformed; the
             // caller's catch then skips everything after this point.
-            this.SuggestedDocUri = new Uri(string.Format(CultureInfo.CurrentCulture, researchBrowserHomePage, HttpUtility.UrlPathEncode(quote.userQuote)));
+            this.SuggestedDocUri = new Uri(string.Format(CultureInfo.CurrentCulture, researchBrowserHomePage, Uri.EscapeDataString(quote.userQuote)));
 
             // A missing suggestion list becomes an empty collection, so the Count checks below and
             // in SetIconIndicator never see null.

@@ -972,10 +972,9 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
                                    where singleCite.name == bookmarkName
                                    select singleTOAEntry).FirstOrDefault();
 
-            // entryItem is null when no cite carries the bookmark name; dereferencing it here then
-            // throws.
+            // entryItem is null when no cite carries the bookmark name; no entry is returned then.
             return (from toaEntry in TOAEntries
-                    where toaEntry.FullText == entryItem.entry_text
+                    where entryItem != null && toaEntry.FullText == entryItem.entry_text
                     select toaEntry).FirstOrDefault<TOAEntryViewModel>();
         }
 

@@ -10,44 +10,43 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
     public class VersionImplementation : IVersionInfo
     {
         /// <summary>
-        /// Every field is read once, when the object is built, from the assembly that calls the
-        /// initializer.
+        /// Every field is read once, when the object is built, from the add-in's own assembly.
         /// </summary>
-        private string _AddinVersion = FileVersionInfo.GetVersionInfo(Assembly.GetCallingAssembly().Location).FileVersion;
+        private string _AddinVersion = FileVersionInfo.GetVersionInfo(typeof(VersionImplementation).Assembly.Location).FileVersion;
 
         public string AddinVersion
         {
             get { return _AddinVersion; }
-            // Each setter ignores the value it is given and reads the figure from the calling
+            // Each setter ignores the value it is given and reads the figure from the add-in's
             // assembly again.
-            set { _AddinVersion = FileVersionInfo.GetVersionInfo(Assembly.GetCallingAssembly().Location).FileVersion; }
+            set { _AddinVersion = FileVersionInfo.GetVersionInfo(typeof(VersionImplementation).Assembly.Location).FileVersion; }
         }
 
-        private string _AddinAssemblyName = Assembly.GetCallingAssembly().GetName().Name;
+        private string _AddinAssemblyName = typeof(VersionImplementation).Assembly.GetName().Name;
 
         public string AddinAssemblyName
         {
             get { return _AddinAssemblyName; }
-            set { _AddinAssemblyName = Assembly.GetCallingAssembly().GetName().Name; }
+            set { _AddinAssemblyName = typeof(VersionImplementation).Assembly.GetName().Name; }
         }
 
-        private int _AddinMajorVersion = FileVersionInfo.GetVersionInfo(Assembly.GetCallingAssembly().Location).FileMajorPart;
+        private int _AddinMajorVersion = FileVersionInfo.GetVersionInfo(typeof(VersionImplementation).Assembly.Location).FileMajorPart;
 
         public int AddinMajorVersion
         {
             get { return _AddinMajorVersion; }
-            set { _AddinMajorVersion = FileVersionInfo.GetVersionInfo(Assembly.GetCallingAssembly().Location).FileMajorPart; }
+            set { _AddinMajorVersion = FileVersionInfo.GetVersionInfo(typeof(VersionImplementation).Assembly.Location).FileMajorPart; }
         }
 
         /// <summary>
         /// This holds the same file version string as AddinVersion.
         /// </summary>
-        private string _DetailedVersionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetCallingAssembly().Location).FileVersion;
+        private string _DetailedVersionInfo = FileVersionInfo.GetVersionInfo(typeof(VersionImplementation).Assembly.Location).FileVersion;
 
         public string DetailedVersionInfo
         {
             get { return _DetailedVersionInfo; }
-            set { _DetailedVersionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetCallingAssembly().Location).FileVersion; }
+            set { _DetailedVersionInfo = FileVersionInfo.GetVersionInfo(typeof(VersionImplementation).Assembly.Location).FileVersion; }
         }
     }
 }

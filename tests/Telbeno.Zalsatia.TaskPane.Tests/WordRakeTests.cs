@@ -1,6 +1,7 @@
 using System.Linq;
 using Microsoft.Office.Interop.Word;
 using Telbeno.Zalsatia.TaskPane.ViewModels;
+using WordRake.Core.Addin;
 using Xunit;
 
 namespace Telbeno.Zalsatia.TaskPane.Tests
@@ -38,6 +39,12 @@ namespace Telbeno.Zalsatia.TaskPane.Tests
                 .ToList();
 
             Assert.Equal(new[] { "Deleted:very ", "Suggested:Prior to", "Suggested:in order to" }, suggestions);
+        }
+
+        [Fact]
+        public void VersionInfoDescribesTheAddinWhenTheKernelBuildsIt()
+        {
+            Assert.Equal("Telbeno.Zalsatia.TaskPane", WRManager.Kernel.Get<IVersionInfo>().AddinAssemblyName);
         }
     }
 }
