@@ -107,8 +107,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 // set back to null, so every exit path has to clear it.
                 Mouse.OverrideCursor = Cursors.Wait;
                 // Corrections are applied before the dialog closes; if this throws, the catch
-                // clears the cursor and logs the error, and the dialog stays open with both
-                // buttons still disabled.
+                // clears the cursor, logs and shows the error, and enables both buttons again.
                 this._viewModel.AutoCorrectAllExecuted();
                 this.CloseAutoCorrectDialog(sender, e);
                 Mouse.OverrideCursor = null;
@@ -118,6 +117,9 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 // Cleared here too because an exception skips the reset in the try block.
                 Mouse.OverrideCursor = null;
                 AddInTrace.WriteException(exception);
+                this.btnAutoCorrect.IsEnabled = true;
+                this.btnCancel.IsEnabled = true;
+                MessageBox.Show(TaskPaneResources.GeneralExceptionMessage, TaskPaneResources.TelbenoForMicrosoftOfficeText, MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
         }
 

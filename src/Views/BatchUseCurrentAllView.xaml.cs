@@ -109,10 +109,13 @@ namespace Telbeno.Zalsatia.TaskPane.Views
             }
             catch (Exception exception)
             {
-                // Resets the global cursor that was set before the failure; if the failure came
-                // after the close, the dialog is already gone.
+                // Resets the global cursor that was set before the failure and lets the user retry
+                // or cancel; if the failure came after the close, the dialog is already gone.
                 Mouse.OverrideCursor = null;
                 AddInTrace.WriteException(exception);
+                this.btnUseCurrentAll.IsEnabled = true;
+                this.btnCancel.IsEnabled = true;
+                MessageBox.Show(TaskPaneResources.GeneralExceptionMessage, TaskPaneResources.TelbenoForMicrosoftOfficeText, MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
         }
 

@@ -167,13 +167,12 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                         // navigated at all.
                         if (url.AbsoluteUri.Contains("?"))
                         {
-                            // Splitting on '?' keeps only the first two pieces; for example,
-                            // "a?b?c" gives the base "a" and the body "b", and the text after the
-                            // second '?' is dropped.
+                            // The address is split at its first '?'; for example, "a?b?c" gives
+                            // the base "a" and the body "b?c".
                             urlvalue = url.AbsoluteUri.Split("?".ToCharArray())[0];
                             // The query becomes an ASCII body, so a non-ASCII character turns into
                             // '?'; passing post data makes the navigation a POST.
-                            bytearray = System.Text.Encoding.ASCII.GetBytes((url.AbsoluteUri.Split("?".ToCharArray())[1]));
+                            bytearray = System.Text.Encoding.ASCII.GetBytes((url.AbsoluteUri.Split("?".ToCharArray(), 2)[1]));
                         }
 
                         if (!string.IsNullOrWhiteSpace(urlvalue))

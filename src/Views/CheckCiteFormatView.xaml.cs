@@ -571,8 +571,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
         {
             try
             {
-                // The wait cursor is cleared only on success. If UseSuggestion throws, the
-                // override stays in place.
+                // The wait cursor is cleared on success and, if UseSuggestion throws, in the catch.
                 Mouse.OverrideCursor = Cursors.Wait;
                 _viewModel.UseSuggestion();
                 CloseCitationsDetailDialog();
@@ -580,6 +579,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
             }
             catch (Exception ex)
             {
+                Mouse.OverrideCursor = null;
                 AddInTrace.WriteException(ex);
                 System.Windows.MessageBox.Show(TaskPaneResources.GeneralExceptionMessage, TaskPaneResources.TelbenoForMicrosoftOfficeText, MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
@@ -1313,12 +1313,11 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 dpiXNumeric = 96.0 * presentationSource.CompositionTarget.TransformToDevice.M11;
 
                 // At 96 DPI or lower, the method returns exactly 1, and SetScrollViewerProperty
-                // takes 1 to mean no scaling. Above 96 it returns the fraction over 96 instead:
-                // 144 DPI gives (144 - 96) / 96 = 0.5, and 192 DPI gives 1.0. So 192 DPI also
-                // compares equal to 1.
+                // takes 1 to mean no scaling. Above 96 it returns the scale over 96 instead:
+                // 144 DPI gives 144 / 96 = 1.5, and 192 DPI gives 2.0.
                 if (dpiXNumeric > 96.0)
                 {
-                    DPIPercentage = (dpiXNumeric - 96.0) / 96.0;
+                    DPIPercentage = dpiXNumeric / 96.0;
                 }
                 else
                 {

@@ -88,11 +88,16 @@ namespace Telbeno.Zalsatia.TaskPane.Views
         public bool PopulateView()
         {
             // The filter toolbar stays hidden while the report is built and is shown again once
-            // PrepateCheckQuotes returns.
+            // PrepateCheckQuotes returns or throws.
             headerToolBar.Visibility = Visibility.Hidden;
-            var result = PrepateCheckQuotes();
-            headerToolBar.Visibility = Visibility.Visible;
-            return result;
+            try
+            {
+                return PrepateCheckQuotes();
+            }
+            finally
+            {
+                headerToolBar.Visibility = Visibility.Visible;
+            }
         }
 
         /// <summary>
@@ -554,7 +559,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                         if (details.QuotationTypeIndex > 0)
                         {
                             _viewModel.IsNarrowByApplied = true;
-                            Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(NetInsightResources.CheckCiteFormat, NetInsightResources.NarrowByComboClicked, OfficeAppType.Word.ToString(), null, null, null, null, null));
+                            Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(NetInsightResources.CheckQuotes, NetInsightResources.NarrowByComboClicked, OfficeAppType.Word.ToString(), null, null, null, null, null));
                             this._viewModel.GetFilteredQuotation(details, details.QuotationTypeIndex);
                             CQDataGrid.ItemsSource = _viewModel.FilteredQuotationsList;
                         }
@@ -660,7 +665,9 @@ namespace Telbeno.Zalsatia.TaskPane.Views
             webPageViewRow.Height = new GridLength(0.50, GridUnitType.Star);
             cqWebBrowser.InitializeBrowserControl();
             AssignBrowserData(url);
-            // The wait control is removed when the browser raises its document-completed event.
+            // The wait control is removed when the browser raises its document-completed event;
+            // the handler is subscribed once however often a preview opens.
+            cqWebBrowser.OnDocumentCompletedEventHandler -= cqWebBrowser_OnDocumentCompletedEventHandler;
             cqWebBrowser.OnDocumentCompletedEventHandler += cqWebBrowser_OnDocumentCompletedEventHandler;
         }
 
@@ -668,6 +675,8 @@ namespace Telbeno.Zalsatia.TaskPane.Views
         {
             try
             {
+                // A wait control left by an earlier preview is removed before a new one is added.
+                RemoveProgressControl();
                 // The wait control is added only while ContentGrid is in the panel. ContentGrid is
                 // hidden rather than removed, so the browser keeps loading underneath.
                 if (WebBrowserGrid.Children.Contains(ContentGrid))

@@ -49,12 +49,11 @@ namespace Telbeno.Zalsatia.TaskPane.Views
     {
       var tb = (TextBox)sender;
 
-      // Text that is not a whole number, such as an empty box or a lone minus sign, is replaced by
-      // 100 before parsing.
-      if (!_numMatch.IsMatch(tb.Text))
+      // Text that is not a whole number, such as an empty box or a lone minus sign, or a number
+      // beyond the Int32 range, is replaced by 100 before parsing.
+      if (!_numMatch.IsMatch(tb.Text) || !int.TryParse(tb.Text, out _))
         ResetText(tb);
 
-      // A number beyond the Int32 range still matches the pattern and makes ToInt32 throw.
       Value = Convert.ToInt32(tb.Text);
 
       RaiseEvent(new RoutedEventArgs(ValueChangedEvent));
@@ -64,14 +63,14 @@ namespace Telbeno.Zalsatia.TaskPane.Views
     {
       if (Value < Maximum)
       {
-        // Snaps up to the next multiple of 25: 110 drops to 100, then becomes 125. The result can
-        // pass Maximum, since only the starting value is checked.
+        // Snaps up to the next multiple of 25: 110 drops to 100, then becomes 125. The result
+        // stops at Maximum.
         var upMod = Value % 25;
         if (!upMod.Equals(0))
         {
           Value -= upMod;
         }
-        Value += 25;
+        Value = Math.Min(Value + 25, Maximum);
         RaiseEvent(new RoutedEventArgs(IncreaseClickedEvent));
       }
     }
@@ -81,13 +80,13 @@ namespace Telbeno.Zalsatia.TaskPane.Views
       if (Value > Minimum)
       {
         // Snaps down to the previous multiple of 25: 110 rises to 125, then becomes 100. The
-        // result can fall below Minimum.
+        // result stops at Minimum.
         var upMod = Value % 25;
         if (!upMod.Equals(0))
         {
           Value = Value + 25 - upMod;
         }
-        Value -= 25;
+        Value = Math.Max(Value - 25, Minimum);
         RaiseEvent(new RoutedEventArgs(DecreaseClickedEvent));
       }
     }

@@ -94,8 +94,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                         // for the whole move.
                         progressScreen.ShowDialog();
                     }
-                    // If the move throws before this line, the catch only logs and screen updating
-                    // is not turned back on.
+                    // If the move throws before this line, the catch turns screen updating back on.
                     _viewModel.Doc.Application.ScreenUpdating = true;
                 }
                 else
@@ -106,6 +105,8 @@ namespace Telbeno.Zalsatia.TaskPane.Views
             catch (Exception ex)
             {
                 AddInTrace.WriteException(ex);
+                if (_viewModel != null)
+                    _viewModel.Doc.Application.ScreenUpdating = true;
             }
         }
 

@@ -74,8 +74,8 @@ namespace Telbeno.Zalsatia.TaskPane.Views
             try
             {
                 Instrumentation.Current.InstrumentLog(Helper.InstrumentationHelper.PrepareInstrumentationData(NetInsightResources.TOA, NetInsightResources.FormatOptionsOkText, Common.OfficeAppType.Word.ToString(), null, null, null, null, NetInsightResources.FormatOptionsOkClicked));
-                // The flag is set before saving, so if SaveTOA or the document save throws,
-                // IsFormatApplied stays true even though the window stays open.
+                // The flag is set before saving; if SaveTOA or the document save throws, the catch
+                // clears it again and the window stays open.
                 _isFormatApplied = true;
                 string serializedPreferences = _viewModel.SaveTOA();
                 // Preferences are stored in the document, not in the user settings, so they travel
@@ -85,6 +85,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
             }
             catch (Exception ex)
             {
+                _isFormatApplied = false;
                 AddInTrace.WriteException(ex);
             }
         }
