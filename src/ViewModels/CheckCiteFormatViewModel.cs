@@ -1070,8 +1070,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
             // between that suggestion and the typed text.
             if (!string.IsNullOrEmpty(SelectedCitation.ModifiedCitationText) && !string.IsNullOrEmpty(SelectedCitation.SelectedSuggestion))
             {
-                string metadata = string.Empty;
-                metadata = CheckCiteFormat.MarkUpDifferences(SelectedCitation.SelectedSuggestion, SelectedCitation.ModifiedCitationText);
+                string metadata = CheckCiteFormat.MarkUpDifferences(SelectedCitation.SelectedSuggestion, SelectedCitation.ModifiedCitationText);
                 SelectedCitation.CitationOriginalText = metadata;
                 SelectedCitation.EditedCitationText = metadata;
                 SelectedCitation.CheckCurrent = false;
