@@ -2,7 +2,6 @@
 // its selection. Plain in-memory behaviour, no COM.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Microsoft.Office.Interop.Word
 {
