@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Xml.Linq;
-using Telbeno.Zalsatia.Helper;
 using Telbeno.ZALSATIA.Manager.Client;
 using Xunit;
 
