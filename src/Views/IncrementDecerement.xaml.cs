@@ -65,10 +65,10 @@ namespace Telbeno.Zalsatia.TaskPane.Views
       {
         // Snaps up to the next multiple of 25: 110 drops to 100, then becomes 125. The result
         // stops at Maximum.
-        var upMod = Value % 25;
-        if (!upMod.Equals(0))
+        var remainder = Value % 25;
+        if (!remainder.Equals(0))
         {
-          Value -= upMod;
+          Value -= remainder;
         }
         Value = Math.Min(Value + 25, Maximum);
         RaiseEvent(new RoutedEventArgs(IncreaseClickedEvent));
@@ -81,10 +81,10 @@ namespace Telbeno.Zalsatia.TaskPane.Views
       {
         // Snaps down to the previous multiple of 25: 110 rises to 125, then becomes 100. The
         // result stops at Minimum.
-        var upMod = Value % 25;
-        if (!upMod.Equals(0))
+        var remainder = Value % 25;
+        if (!remainder.Equals(0))
         {
-          Value = Value + 25 - upMod;
+          Value = Value + 25 - remainder;
         }
         Value = Math.Max(Value - 25, Minimum);
         RaiseEvent(new RoutedEventArgs(DecreaseClickedEvent));
@@ -138,7 +138,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
     // Using a DependencyProperty as the backing store for Value.  This enables animation, styling, binding, etc...
     public static readonly DependencyProperty ValueProperty =
         DependencyProperty.Register("Value", typeof(int), typeof(IncrementDecerement),
-        new PropertyMetadata((int)0, OnSomeValuePropertyChanged));
+        new PropertyMetadata(0, OnValuePropertyChanged));
 
     // Using a DependencyProperty as the backing store for Maximum.  This enables animation, styling, binding, etc...
     public static readonly DependencyProperty MaximumProperty =
@@ -148,7 +148,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
     public static readonly DependencyProperty MinimumProperty =
         DependencyProperty.Register("Minimum", typeof(int), typeof(IncrementDecerement), new UIPropertyMetadata(0));
 
-    private static void OnSomeValuePropertyChanged(DependencyObject target, DependencyPropertyChangedEventArgs e)
+    private static void OnValuePropertyChanged(DependencyObject target, DependencyPropertyChangedEventArgs e)
     {
       var control = target as IncrementDecerement;
 
