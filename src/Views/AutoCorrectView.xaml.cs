@@ -27,8 +27,8 @@ namespace Telbeno.Zalsatia.TaskPane.Views
         /// <summary>
         /// Constructor
         /// </summary>
-        /// <param name="ViewModel"> What is ViewModel </param>
-        public AutoCorrectView(CheckCiteFormatViewModel ViewModel)
+        /// <param name="viewModel"> What is viewModel </param>
+        public AutoCorrectView(CheckCiteFormatViewModel viewModel)
         {
             // Any failure while building the dialog is only traced, so the window can still open
             // with an empty grid rather than throwing to the caller.
@@ -36,7 +36,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
             {
                 this.InitializeComponent();
 
-                this._viewModel = ViewModel;
+                this._viewModel = viewModel;
                 // Runs after the view model is stored, because PrepareUI reads it to bind the
                 // grid.
                 this.PrepareUI();

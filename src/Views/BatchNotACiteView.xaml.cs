@@ -20,12 +20,12 @@ namespace Telbeno.Zalsatia.TaskPane.Views
     /// Binds the grid to the caller's batch list, so the grid shows that list as the caller holds
     /// it.
     /// </summary>
-    public BatchNotACiteView(CheckCiteFormatViewModel ViewModel)
+    public BatchNotACiteView(CheckCiteFormatViewModel viewModel)
     {
       try
       {
         InitializeComponent();
-        _viewModel = ViewModel;
+        _viewModel = viewModel;
         PrepareUI();
       }
       catch (Exception ex)

@@ -25,8 +25,8 @@ namespace Telbeno.Zalsatia.TaskPane.Views
         /// <summary>
         /// Constructor
         /// </summary>
-        /// <param name="ViewModel">contains data</param>
-        public BatchUseCurrentAllView(CheckCiteFormatViewModel ViewModel)
+        /// <param name="viewModel">contains data</param>
+        public BatchUseCurrentAllView(CheckCiteFormatViewModel viewModel)
         {
             // Errors during construction are only traced, so the dialog can still be shown with
             // nothing bound.
@@ -34,7 +34,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
             {
                 this.InitializeComponent();
 
-                this._viewModel = ViewModel;
+                this._viewModel = viewModel;
                 this.PrepareUI();
             }
             catch (Exception exception)

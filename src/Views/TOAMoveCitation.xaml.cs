@@ -25,7 +25,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
         #endregion
 
         private TableOfAuthoritiesViewModel _viewModel;
-        public TOAMoveCitation( TableOfAuthoritiesViewModel ViewModel)
+        public TOAMoveCitation( TableOfAuthoritiesViewModel viewModel)
         {
             try
             {
@@ -34,7 +34,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 AddInTrace.WriteInfo("TOAMoveCitation - After Initialize Component");
                 // Shares the caller's view model, so moves made here act on the same document and
                 // entry lists the task pane shows.
-                this.DataContext = ViewModel;
+                this.DataContext = viewModel;
                 _viewModel = this.DataContext as TableOfAuthoritiesViewModel;
                 Title = TaskPaneResources.MoveCitationsText;
                 btnMoveCite.Content = TaskPaneResources.MoveCitationsText;

@@ -14,10 +14,10 @@ namespace Telbeno.Zalsatia.TaskPane.Views
         /// </summary>
         private dynamic _viewModel;
 
-        public ZoomDialog(object ViewModel)
+        public ZoomDialog(object viewModel)
         {
             InitializeComponent();
-            _viewModel = ViewModel;
+            _viewModel = viewModel;
             // The cast below truncates, so a value such as 75.6 still checks the 75% option.
             ZoomControl.Value = _viewModel.ZoomValue;
             // Any value other than 75, 100 or 200 leaves every radio button unchecked and shows
