@@ -69,7 +69,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
         /// </summary>
         /// <param name="sender"> Clicked Object </param>
         /// <param name="e"> parameters </param>
-        private void CloseAutoCorrectDialog(object sender, RoutedEventArgs e)
+        private void CloseUseCurrentAllDialog(object sender, RoutedEventArgs e)
         {
             this.Close();
         }
@@ -79,7 +79,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
         /// </summary>
         /// <param name="sender">What is sender</param>
         /// <param name="e"> What type is e </param>
-        private void AutoCurrentAllExecuted(object sender, ExecutedRoutedEventArgs e)
+        private void UseCurrentAllExecuted(object sender, ExecutedRoutedEventArgs e)
         {
             try
             {
@@ -99,7 +99,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
 
                 // The dialog closes before the refresh, so the refresh runs on the caller's view
                 // while the wait cursor is still shown.
-                this.CloseAutoCorrectDialog(sender, e);
+                this.CloseUseCurrentAllDialog(sender, e);
 
                 // The null argument and the true flag are passed straight to the view model; their
                 // meaning is defined there.
