@@ -88,11 +88,11 @@ namespace Telbeno.Zalsatia.TaskPane.Views
         public bool PopulateView()
         {
             // The filter toolbar stays hidden while the report is built and is shown again once
-            // PrepateCheckQuotes returns or throws.
+            // PrepareCheckQuotes returns or throws.
             headerToolBar.Visibility = Visibility.Hidden;
             try
             {
-                return PrepateCheckQuotes();
+                return PrepareCheckQuotes();
             }
             finally
             {
@@ -151,7 +151,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
         /// Method used to prepare the check quotes view
         /// </summary>
         /// <returns>True, if the check succeeded and found quotations; otherwise false.</returns>
-        public bool PrepateCheckQuotes()
+        public bool PrepareCheckQuotes()
         {
             var result = false;
             try
@@ -483,23 +483,23 @@ namespace Telbeno.Zalsatia.TaskPane.Views
             // not happen on the same click.
             if (!isRowVisibleChanged)
             {
-                DependencyObject obj = (DependencyObject)sender;
+                DependencyObject element = (DependencyObject)sender;
 
                 // The click comes from a StackPanel inside the cell, so the code walks up the
                 // visual tree to find the owning row.
-                while (obj != null && !(obj is DataGridRow))
+                while (element != null && !(element is DataGridRow))
                 {
-                    obj = System.Windows.Media.VisualTreeHelper.GetParent(obj);
+                    element = System.Windows.Media.VisualTreeHelper.GetParent(element);
                 }
 
-                if (obj == null)
+                if (element == null)
                 {
                     return;
                 }
 
-                if (obj is DataGridRow)
+                if (element is DataGridRow)
                 {
-                    DataGridRow row = obj as DataGridRow;
+                    DataGridRow row = element as DataGridRow;
                     // A second click on an already expanded row (Tag set) deselects it, which
                     // collapses its details.
                     if (!isRowVisibleChanged && row.Tag != null)
