@@ -169,7 +169,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
 
                     // The result is true only when the run succeeded and found at least one
                     // quotation. A successful run with zero quotations reports false.
-                    result = progressScreen.ScreenResult ? _viewModel.QuotationsList.Count > 0 : false;
+                    result = progressScreen.ScreenResult && _viewModel.QuotationsList.Count > 0;
 
                     // The error flags are cleared before throwing. Otherwise the next check would
                     // throw again for a failure that has already been reported.
@@ -223,7 +223,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 // A cancel always yields false, even if the check itself raised no error flags.
                 if (!progressViewModel.CancelToken.IsCancellationRequested)
                 {
-                    progressScreen.ScreenResult = (!_viewModel.AuthenticationException && !_viewModel.JobPollException) ? true : false;
+                    progressScreen.ScreenResult = !_viewModel.AuthenticationException && !_viewModel.JobPollException;
                 }
                 else
                 {
