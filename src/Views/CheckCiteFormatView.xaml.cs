@@ -86,7 +86,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
 
         private bool PrepareView()
         {
-            bool bolResult = false;
+            bool result = false;
             try
             {
                 CiteCountGrid.Visibility = System.Windows.Visibility.Hidden;
@@ -119,7 +119,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                     }
                     // A run that succeeds but finds zero citations still reports false, so callers
                     // cannot tell an empty report from a failed one.
-                    bolResult = progressScreen.ScreenResult && _viewModel.CitationsList.Count > 0;
+                    result = progressScreen.ScreenResult && _viewModel.CitationsList.Count > 0;
                 }
                 CiteCountGrid.Visibility = System.Windows.Visibility.Visible;
                 // This pumps pending Windows Forms messages so that the restored count grid and
@@ -143,7 +143,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 throw;
             }
 
-            return bolResult;
+            return result;
         }
 
         /// <summary>
@@ -152,7 +152,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
         /// </summary>
         private bool RefreshView()
         {
-            bool bolResult = false;
+            bool result = false;
             try
             {
                 CiteCountGrid.Visibility = System.Windows.Visibility.Hidden;
@@ -172,7 +172,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                         //prepare NarrowBy list
                         _viewModel.PrepareNarrowByList();
                     }
-                    bolResult = progressScreen.ScreenResult && _viewModel.CitationsList.Count > 0;
+                    result = progressScreen.ScreenResult && _viewModel.CitationsList.Count > 0;
                 }
                 CiteCountGrid.Visibility = System.Windows.Visibility.Visible;
                 System.Windows.Forms.Application.DoEvents();
@@ -189,7 +189,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 throw;
             }
 
-            return bolResult;
+            return result;
         }
 
         private void PrepareReport(ProgressForm progressScreen)
@@ -327,8 +327,8 @@ namespace Telbeno.Zalsatia.TaskPane.Views
 
                 if (_viewModel.BatchUseCurrentAllCitationList != null && _viewModel.BatchUseCurrentAllCitationList.Count > 0)
                 {
-                    BatchUseCurrentAllView autoCorrect = new BatchUseCurrentAllView(_viewModel);
-                    autoCorrect.ShowDialog();
+                    BatchUseCurrentAllView useCurrentAllView = new BatchUseCurrentAllView(_viewModel);
+                    useCurrentAllView.ShowDialog();
                 }
                 //prepare NarrowBy list
                 _viewModel.PrepareNarrowByList();
@@ -682,9 +682,9 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(NetInsightResources.CheckCiteFormat, NetInsightResources.ChangeParentText,
                                                                Convert.ToString(OfficeAppType.Word), null, null, null, null, NetInsightResources.ChangeParentClicked));
 
-                ChangeParentView parent = new ChangeParentView();
-                parent.PrepareUI(_viewModel.CheckCiteFormat, _viewModel.SelectedCitation.Citation, _viewModel.SelectedCitation.ParentCitation);
-                parent.ShowDialog();
+                ChangeParentView changeParentView = new ChangeParentView();
+                changeParentView.PrepareUI(_viewModel.CheckCiteFormat, _viewModel.SelectedCitation.Citation, _viewModel.SelectedCitation.ParentCitation);
+                changeParentView.ShowDialog();
                 if (_viewModel.CheckCiteFormat.SelectedCitation != null)
                 {
                     // Change Parent may change which citation is selected inside CheckCiteFormat.
@@ -1188,8 +1188,8 @@ namespace Telbeno.Zalsatia.TaskPane.Views
             _viewModel.GetCitationsinRange();
             if (_viewModel.BatchNotACitationList != null && _viewModel.BatchNotACitationList.Count > 0)
             {
-                BatchNotACiteView autoCorrect = new BatchNotACiteView(_viewModel);
-                autoCorrect.ShowDialog();
+                BatchNotACiteView notACiteView = new BatchNotACiteView(_viewModel);
+                notACiteView.ShowDialog();
             }
             CloseCitationsDetailDialog();
             _viewModel.PrepareNarrowByList();
@@ -1304,7 +1304,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
         private static double GetDPIPercentage(PresentationSource presentationSource)
         {
             double dpiXNumeric = 0.0;
-            double DPIPercentage = 0.0;
+            double dpiPercentage = 0.0;
 
             try
             {
@@ -1317,22 +1317,22 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 // 144 DPI gives 144 / 96 = 1.5, and 192 DPI gives 2.0.
                 if (dpiXNumeric > 96.0)
                 {
-                    DPIPercentage = dpiXNumeric / 96.0;
+                    dpiPercentage = dpiXNumeric / 96.0;
                 }
                 else
                 {
-                    DPIPercentage = 1;
+                    dpiPercentage = 1;
                 }
 
-                return DPIPercentage;
+                return dpiPercentage;
             }
             catch (Exception ex)
             {
                 // If the presentation source is null or has no composition target, the exception
-                // lands here. The method then returns whatever DPIPercentage held at that point,
+                // lands here. The method then returns whatever dpiPercentage held at that point,
                 // which is 0.0 if the first calculation failed.
                 AddInTrace.WriteException(ex);
-                return DPIPercentage;
+                return dpiPercentage;
             }
         }
 
