@@ -522,8 +522,8 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                     //Bug# 260122
                     //Check if you have chosen citations from more than 1 headings. 
                     //If yes then prompt the user and don't perform the action.
-                    var cateorycheck = _viewModel.SelectedTOAEntryList.Select(x => x.HeadingText).Distinct().ToList();
-                    if (cateorycheck != null && cateorycheck.Count > 1)
+                    var selectedHeadings = _viewModel.SelectedTOAEntryList.Select(x => x.HeadingText).Distinct().ToList();
+                    if (selectedHeadings != null && selectedHeadings.Count > 1)
                     {
                         MessageBox.Show(TaskPaneResources.TOAMoveCiteErrorMsg, TaskPaneResources.TelbenoForMicrosoftOfficeText, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         return;
@@ -544,12 +544,12 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                     //Start Logging to Move Citation Window with menu
                     AddInTrace.WriteInfo("Move Citation - Before TOAMoveCitation Dialog ShowDialog");
 
-                    var togglebuttonResult = toaMoveCitationDialog.ShowDialog();
+                    var dialogResult = toaMoveCitationDialog.ShowDialog();
 
                     //Logging to Move Citation Window with menu
-                    if (togglebuttonResult != null)
+                    if (dialogResult != null)
                     {
-                        AddInTrace.WriteInfo("Move Citation - After TOAMoveCitation Dialog ShowDialog - return value = " + togglebuttonResult.ToString());
+                        AddInTrace.WriteInfo("Move Citation - After TOAMoveCitation Dialog ShowDialog - return value = " + dialogResult.ToString());
                     }
                     else
                     {
@@ -877,9 +877,9 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 //Work around for the focus issue.
                 //When you select an item from the drop down, focus is lost
                 //We disabled that.
-                TextBox _textBox = (TextBox)cmbSearch.Template.FindName("PART_EditableTextBox", cmbSearch);
-                int pos = _textBox.CaretIndex;
-                Point mouse_position = Mouse.GetPosition(this);
+                TextBox textBox = (TextBox)cmbSearch.Template.FindName("PART_EditableTextBox", cmbSearch);
+                int pos = textBox.CaretIndex;
+                Point mousePosition = Mouse.GetPosition(this);
                 // Hit-tests at the mouse position. FilterCallback moves focus to the first
                 // focusable control under the pointer and stops there, so a click outside the
                 // combo still lands focus where the user clicked.
@@ -887,7 +887,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                   this,
                   new HitTestFilterCallback(FilterCallback),
                   new HitTestResultCallback(ResultCallback),
-                  new PointHitTestParameters(mouse_position));
+                  new PointHitTestParameters(mousePosition));
 
                 // With no selection, focus goes back to the combo's text box and the caret returns
                 // to its saved index, so typing can continue where it left off.
@@ -909,7 +909,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                     //Changed the code to maintain focus in combobox for WINDOWS7 OS
                     cmbSearch.Focus();
                     //Move the caret to the position remembered
-                    _textBox.Select(pos, 0);
+                    textBox.Select(pos, 0);
                 }
             }
             catch (Exception ex)
@@ -990,8 +990,8 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 //Bug# 335375: Clear the Validation message once user selects the another headings for typing
                 txtSearchBlock.Text = string.Empty;
 
-                TextBox _textBox = (TextBox)cmbSearch.Template.FindName("PART_EditableTextBox", cmbSearch);
-                int pos = _textBox.CaretIndex;
+                TextBox textBox = (TextBox)cmbSearch.Template.FindName("PART_EditableTextBox", cmbSearch);
+                int pos = textBox.CaretIndex;
                 if (!string.IsNullOrEmpty(cmbSearch.Text))
                 {
                     //Get the search string from control
@@ -1076,7 +1076,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                     }
                     //After each change in text,       
                     //restore the caret position again, to the place, after we dismissed the popup.
-                    _textBox.Select(pos, 0);
+                    textBox.Select(pos, 0);
                     //Bug# 335375: Enable the button once text is typed
                     AddHeading.IsEnabled = true;
                 }
