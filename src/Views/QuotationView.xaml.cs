@@ -115,11 +115,11 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 RichTextBox quoteSuggestionTextBox = (RichTextBox)sender;
                 if (quoteSuggestionTextBox.DataContext is QuotationViewModel)
                 {
-                    QuotationViewModel _vmQuote = (QuotationViewModel)quoteSuggestionTextBox.DataContext;
-                    FlowDocument quoteSuggestionTextBoxInline = MarkupTextConverterHelper.ConvertQuoteSugesstion(_vmQuote.Quotation, _vmQuote.SuggestionForQuote, _vmQuote.IsEnabled);
+                    QuotationViewModel vmQuote = (QuotationViewModel)quoteSuggestionTextBox.DataContext;
+                    FlowDocument quoteSuggestionDocument = MarkupTextConverterHelper.ConvertQuoteSugesstion(vmQuote.Quotation, vmQuote.SuggestionForQuote, vmQuote.IsEnabled);
 
-                    if (quoteSuggestionTextBoxInline != null)
-                        quoteSuggestionTextBox.Document = quoteSuggestionTextBoxInline;
+                    if (quoteSuggestionDocument != null)
+                        quoteSuggestionTextBox.Document = quoteSuggestionDocument;
                 }
             }
             catch (Exception ex)
@@ -138,15 +138,15 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 RichTextBox quotationUseMyText = (RichTextBox)sender;
                 if (quotationUseMyText.DataContext is QuotationViewModel)
                 {
-                    QuotationViewModel _vmQuote = (QuotationViewModel)quotationUseMyText.DataContext;
+                    QuotationViewModel vmQuote = (QuotationViewModel)quotationUseMyText.DataContext;
                     // The current text is redrawn only while its option is chosen, so updates for
                     // other options leave this box as it is.
-                    if (_vmQuote.IsUseMyText)
+                    if (vmQuote.IsUseMyText)
                     {
-                        FlowDocument quotationSuggestionTextInline = MarkupTextConverterHelper.ConvertQuoteText(_vmQuote.Quotation, "UseMyText");
+                        FlowDocument quotationTextDocument = MarkupTextConverterHelper.ConvertQuoteText(vmQuote.Quotation, "UseMyText");
 
-                        if (quotationSuggestionTextInline != null)
-                            quotationUseMyText.Document = quotationSuggestionTextInline;
+                        if (quotationTextDocument != null)
+                            quotationUseMyText.Document = quotationTextDocument;
                     }
                 }
             }
@@ -163,13 +163,13 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 RichTextBox quotationMarkMyText = (RichTextBox)sender;
                 if (quotationMarkMyText.DataContext is QuotationViewModel)
                 {
-                    QuotationViewModel _vmQuote = (QuotationViewModel)quotationMarkMyText.DataContext;
-                    if (_vmQuote.IsMarkMyText)
+                    QuotationViewModel vmQuote = (QuotationViewModel)quotationMarkMyText.DataContext;
+                    if (vmQuote.IsMarkMyText)
                     {
-                        FlowDocument quotationSuggestionTextInline = MarkupTextConverterHelper.ConvertQuoteText(_vmQuote.Quotation, "MarkMyText");
+                        FlowDocument quotationTextDocument = MarkupTextConverterHelper.ConvertQuoteText(vmQuote.Quotation, "MarkMyText");
 
-                        if (quotationSuggestionTextInline != null)
-                            quotationMarkMyText.Document = quotationSuggestionTextInline;
+                        if (quotationTextDocument != null)
+                            quotationMarkMyText.Document = quotationTextDocument;
                     }
                 }
             }
