@@ -30,8 +30,8 @@ namespace Telbeno.Zalsatia.TaskPane.Views
         /// Characters of context shown on each side of the citation; the same values are added
         /// again on each "show more text" click.
         /// </summary>
-        private static int __leftOffset = 50;
-        private static int __rightOffset = 50;
+        private static int _leftOffset = 50;
+        private static int _rightOffset = 50;
 
         private Visibility showInvalidCitationErrorMessage = Visibility.Collapsed;
         public Visibility ShowInvalidCitationErrorMessage
@@ -63,7 +63,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 {
                     _editCiteBoundary = new EditCiteBoundaryClass(
                       _viewModel.CheckCiteFormat, _viewModel.SelectedCitation.Citation,
-                      __leftOffset, __rightOffset /*leftOffset and rightOffset drives the initial chunk size*/);
+                      _leftOffset, _rightOffset /*leftOffset and rightOffset drives the initial chunk size*/);
 
                 }
                 return _editCiteBoundary;
@@ -249,7 +249,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 ShowInvalidCitationErrorMessage = Visibility.Collapsed;
                 // Each click widens the shown text by another 50 characters on each side, and
                 // PrepareUI then reselects the citation.
-                EditCiteBoundary.IncreaseRange(__leftOffset, __rightOffset);
+                EditCiteBoundary.IncreaseRange(_leftOffset, _rightOffset);
                 PrepareUI();
             }
             catch (Exception ex)
