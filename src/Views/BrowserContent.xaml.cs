@@ -161,23 +161,23 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                     }
                     else
                     {
-                        string urlvalue = string.Empty;
-                        byte[] bytearray = null;
-                        // A long address with no query string leaves urlvalue empty, so nothing is
+                        string baseUrl = string.Empty;
+                        byte[] postData = null;
+                        // A long address with no query string leaves baseUrl empty, so nothing is
                         // navigated at all.
                         if (url.AbsoluteUri.Contains("?"))
                         {
                             // The address is split at its first '?'; for example, "a?b?c" gives
                             // the base "a" and the body "b?c".
-                            urlvalue = url.AbsoluteUri.Split("?".ToCharArray())[0];
+                            baseUrl = url.AbsoluteUri.Split("?".ToCharArray())[0];
                             // The query becomes an ASCII body, so a non-ASCII character turns into
                             // '?'; passing post data makes the navigation a POST.
-                            bytearray = System.Text.Encoding.ASCII.GetBytes((url.AbsoluteUri.Split("?".ToCharArray(), 2)[1]));
+                            postData = System.Text.Encoding.ASCII.GetBytes((url.AbsoluteUri.Split("?".ToCharArray(), 2)[1]));
                         }
 
-                        if (!string.IsNullOrWhiteSpace(urlvalue))
+                        if (!string.IsNullOrWhiteSpace(baseUrl))
                         {
-                            this.BrowserControl.Navigate(urlvalue, string.Empty, bytearray, headers);
+                            this.BrowserControl.Navigate(baseUrl, string.Empty, postData, headers);
                         }
                     }
                 }
@@ -218,7 +218,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
         {
             try
             {
-                var htmlEditorControlMenu1 = new ContextMenuStrip();
+                var contextMenu = new ContextMenuStrip();
                 var copy = new ToolStripMenuItem("Copy");
                 var copyCite = new ToolStripMenuItem("Copy with Cite");
                 var selectAll = new ToolStripMenuItem("Select All");
@@ -247,15 +247,15 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 copyCite.DropDownItems.Add(citeTextFormatCitation);
                 copyCite.DropDownItems.Add(citeCitationOnly);
 
-                htmlEditorControlMenu1.Items.Add(copy);
-                htmlEditorControlMenu1.Items.Add(copyCite);
-                htmlEditorControlMenu1.Items.Add(selectAll);
-                htmlEditorControlMenu1.Items.Add(print);
-                htmlEditorControlMenu1.Items.Add(printPreview);
+                contextMenu.Items.Add(copy);
+                contextMenu.Items.Add(copyCite);
+                contextMenu.Items.Add(selectAll);
+                contextMenu.Items.Add(print);
+                contextMenu.Items.Add(printPreview);
 
                 // The built-in menu is turned off so the custom strip is shown instead.
                 this.BrowserControl.IsWebBrowserContextMenuEnabled = false;
-                this.BrowserControl.ContextMenuStrip = htmlEditorControlMenu1;
+                this.BrowserControl.ContextMenuStrip = contextMenu;
 
                 // Document is null before a page has loaded, so this line throws and the catch
                 // traces it; the strip is assigned just before, so it still takes effect.
