@@ -154,7 +154,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
 
                     // Addresses of 2082 characters or fewer are navigated directly; longer ones
                     // are sent with the query moved into posted data.
-                    if (url.AbsoluteUri.ToCharArray().Count() < 2083)
+                    if (url.AbsoluteUri.Length < 2083)
                     {
                         // Navigates in the same frame with no post data and the supplied headers.
                         this.BrowserControl.Navigate(url, "_self", null, headers);
@@ -172,7 +172,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                             baseUrl = url.AbsoluteUri.Split("?".ToCharArray())[0];
                             // The query becomes an ASCII body, so a non-ASCII character turns into
                             // '?'; passing post data makes the navigation a POST.
-                            postData = System.Text.Encoding.ASCII.GetBytes((url.AbsoluteUri.Split("?".ToCharArray(), 2)[1]));
+                            postData = System.Text.Encoding.ASCII.GetBytes(url.AbsoluteUri.Split("?".ToCharArray(), 2)[1]);
                         }
 
                         if (!string.IsNullOrWhiteSpace(baseUrl))

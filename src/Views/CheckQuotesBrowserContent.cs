@@ -16,7 +16,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
       // Processing runs only when a document exists; otherwise the base handler is not called.
       if (BrowserControl.Document != null)
       {
-        var forms = BrowserControl.Document.GetElementsByTagName("form").OfType<HtmlElement>().Select(metaelement => metaelement);
+        var forms = BrowserControl.Document.GetElementsByTagName("form").OfType<HtmlElement>();
 
         if (forms.Count() > 0)
         {
