@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using System.Collections.ObjectModel;
 using Telbeno.Zalsatia.Logger;
 using Telbeno.Zalsatia.TaskPane.ViewModels;
 using System.Windows.Input;
@@ -38,8 +37,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                     CitationSuggestionsListView.IsEnabled = _viewModel.SelectedQuotation.IsManagedCite;
                     if (_viewModel.SelectedQuotation.SuggestionForCitation != null)
                     {
-                        ObservableCollection<string> sugCollection = _viewModel.SelectedQuotation.SuggestionForCitation;
-                        CitationSuggestionsListView.ItemsSource = sugCollection;
+                        CitationSuggestionsListView.ItemsSource = _viewModel.SelectedQuotation.SuggestionForCitation;
                     }
                 }
             }
