@@ -135,10 +135,10 @@ namespace Telbeno.Zalsatia.TaskPane.Views
         #region Dialog Window Events
         private void RadioButton_Checked(object sender, RoutedEventArgs e)
         {
-            RadioButton objRadioButton = (RadioButton)sender;
+            RadioButton radioButton = (RadioButton)sender;
             // The button content is taken as the target heading, so it must match HeadingText
             // exactly for the same-heading check.
-            _toaNewHeader = objRadioButton.Content.ToString();
+            _toaNewHeader = radioButton.Content.ToString();
         }
 
 
