@@ -493,8 +493,8 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
         public static string CalculateCitationPageNumber(Microsoft.Office.Interop.Word.Range rng)
         {
             //Need to calculate the Page start and end and check for styles.
-            string endPage = string.Empty;
             string startPage = string.Empty;
+            string endPage = string.Empty;
             // The full range is read first for the page at its end. The range is then collapsed to
             // its start and read again, which changes the caller's range object.
             try
@@ -504,10 +504,10 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                 // Gives the page number as displayed, taking the section's starting number into
                 // account. It is then formatted in the style found in the headers or footers.
                 ePage = rng.get_Information(Microsoft.Office.Interop.Word.WdInformation.wdActiveEndAdjustedPageNumber);
-                startPage = SetPageNumnber(GetPageNumberStyle(rng), ePage);
+                endPage = SetPageNumber(GetPageNumberStyle(rng), ePage);
                 rng.End = rng.Start;
                 sPage = rng.get_Information(Microsoft.Office.Interop.Word.WdInformation.wdActiveEndAdjustedPageNumber);
-                endPage = SetPageNumnber(GetPageNumberStyle(rng), sPage);
+                startPage = SetPageNumber(GetPageNumberStyle(rng), sPage);
             }
             catch (Exception ex)
             {
@@ -516,17 +516,17 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
             }
 
             string strPageNumber = string.Empty;
-            // Going by the code, endPage holds the start-of-range page and startPage the
-            // end-of-range page. A cite running from page 4 to 5 gives "4-5", and one on page 4
-            // gives "4". Without the start page the result is empty.
-            if (!string.IsNullOrWhiteSpace(endPage) || !string.IsNullOrWhiteSpace(startPage))
+            // startPage holds the page at the start of the range and endPage the page at its
+            // end. A cite running from page 4 to 5 gives "4-5", and one on page 4 gives "4".
+            // Without the start page the result is empty.
+            if (!string.IsNullOrWhiteSpace(startPage) || !string.IsNullOrWhiteSpace(endPage))
             {
-                strPageNumber = endPage;
-                if (!(string.IsNullOrWhiteSpace(startPage)) && !(string.IsNullOrWhiteSpace(endPage)))
+                strPageNumber = startPage;
+                if (!(string.IsNullOrWhiteSpace(endPage)) && !(string.IsNullOrWhiteSpace(startPage)))
                 {
-                    if (!endPage.Equals(startPage))
+                    if (!startPage.Equals(endPage))
                     {
-                        strPageNumber += "-" + startPage;
+                        strPageNumber += "-" + endPage;
                     }
                 }
             }
@@ -635,7 +635,7 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
         /// <param name="numberStyle"></param>
         /// <param name="pageNumber"></param>
         /// <returns></returns>
-        private static string SetPageNumnber(Microsoft.Office.Interop.Word.WdPageNumberStyle numberStyle, int pageNumber)
+        private static string SetPageNumber(Microsoft.Office.Interop.Word.WdPageNumberStyle numberStyle, int pageNumber)
         {
             // Only the two Roman styles change the text, and lowercase Roman is the uppercase
             // result lowercased. Every other style returns the plain decimal number.
