@@ -40,7 +40,7 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                 Microsoft.Office.Interop.Outlook.Application outlookapp = (Microsoft.Office.Interop.Outlook.Application)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("0006F03A-0000-0000-C000-000000000046")));
                 // The subject is filled from the view model's caption below. The mail body carries
                 // no caption of its own, unlike the printed page.
-                Outlook.MailItem rv = (Outlook.MailItem)outlookapp.CreateItem(Outlook.OlItemType.olMailItem);
+                Outlook.MailItem mailItem = (Outlook.MailItem)outlookapp.CreateItem(Outlook.OlItemType.olMailItem);
                 StringBuilder str = new StringBuilder();
                 string filename = string.Empty;
 
@@ -54,19 +54,19 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                 {
                     case DocumentOperation.CheckCiteFormat:
                         CheckCiteFormatViewModel _cvm = _viewModel as CheckCiteFormatViewModel;
-                        rv.Subject = _cvm.DocCaption;
+                        mailItem.Subject = _cvm.DocCaption;
 
                         str.Append(GetCCFReportBody(_cvm, _doc));
                         break;
                     case DocumentOperation.CheckQuotation:
                         CheckQuotesViewModel _qvm = _viewModel as CheckQuotesViewModel;
-                        rv.Subject = _qvm.DocCaption;
+                        mailItem.Subject = _qvm.DocCaption;
 
                         str.Append(GetCQReportBody(_qvm));
                         break;
                     case DocumentOperation.TOA:
                         TableOfAuthoritiesViewModel _toavm = _viewModel as TableOfAuthoritiesViewModel;
-                        rv.Subject = _toavm.DocCaption;
+                        mailItem.Subject = _toavm.DocCaption;
 
                         str.Append(GetTOAReportBody(_toavm));
                         break;
@@ -74,10 +74,10 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                 AddFooter(str);
                 str.Append("</body></html>");
                 //set email body
-                rv.HTMLBody = str.ToString();
+                mailItem.HTMLBody = str.ToString();
                 // Shows the message without blocking so the user can edit and send it. Nothing is
                 // sent from here.
-                rv.Display(false);
+                mailItem.Display(false);
 
             }
             catch (Exception ex)
