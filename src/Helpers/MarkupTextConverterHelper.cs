@@ -67,7 +67,7 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                     string startRemoved = ConstantResources.RemovedTagBegin;
                     string endRemoved = ConstantResources.RemovedTagEnd;
                     XElement userPreferences = Preferences.Current.UserPreferencesElement;
-                    MarkupTextConverterHelper.TextStyle textStyle = MarkupTextConverterHelper.TextStyle.None;
+                    TextStyle textStyle = TextStyle.None;
 
                     // Always true after the IsNullOrWhiteSpace check above.
                     if (!string.IsNullOrEmpty(inputString))
@@ -79,20 +79,20 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                         {
                             textStart = ConstantResources.ItalicTagBegin;
                             textEnd = ConstantResources.ItalicTagEnd;
-                            textStyle = MarkupTextConverterHelper.TextStyle.Italics;
+                            textStyle = TextStyle.Italics;
                         }
                         else if (inputString.Contains(ConstantResources.UnderlineTagEnd))
                         {
                             textStart = ConstantResources.UnderlineTagBegin;
                             textEnd = ConstantResources.UnderlineTagEnd;
-                            textStyle = MarkupTextConverterHelper.TextStyle.Underline;
+                            textStyle = TextStyle.Underline;
                         }
 
                         // A false IsCorrect still strips the style tags, but runs inside them get
                         // no decoration and normal font style.
                         if (!IsCorrect)
                         {
-                            textStyle = MarkupTextConverterHelper.TextStyle.None;
+                            textStyle = TextStyle.None;
                         }
 
                         if (!string.IsNullOrWhiteSpace(textStart))
@@ -135,8 +135,8 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                             // appears anywhere in the node text, including in a nested child.
                             if (!string.IsNullOrWhiteSpace(textStart) && compareString.Contains(textStart))
                             {
-                                htmlPlaceHolder.TextDecorations = (textStyle == MarkupTextConverterHelper.TextStyle.Underline) ? TextDecorations.Underline : null;
-                                htmlPlaceHolder.FontStyle = (textStyle == MarkupTextConverterHelper.TextStyle.Italics) ? FontStyles.Italic : FontStyles.Normal;
+                                htmlPlaceHolder.TextDecorations = (textStyle == TextStyle.Underline) ? TextDecorations.Underline : null;
+                                htmlPlaceHolder.FontStyle = (textStyle == TextStyle.Italics) ? FontStyles.Italic : FontStyles.Normal;
                             }
 
                             // The red style marks removed words; bold below is added on top of
@@ -271,7 +271,7 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                     string startRemoved = ConstantResources.RemovedTagBegin;
                     string endRemoved = ConstantResources.RemovedTagEnd;
                     XElement userPreferences = Preferences.Current.UserPreferencesElement;
-                    MarkupTextConverterHelper.TextStyle textStyle = MarkupTextConverterHelper.TextStyle.None;
+                    TextStyle textStyle = TextStyle.None;
 
                     if (!string.IsNullOrEmpty(inputString))
                     {
@@ -279,20 +279,20 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                         {
                             textStart = ConstantResources.ItalicTagBegin;
                             textEnd = ConstantResources.ItalicTagEnd;
-                            textStyle = MarkupTextConverterHelper.TextStyle.Italics;
+                            textStyle = TextStyle.Italics;
                         }
                         else if (inputString.Contains(ConstantResources.UnderlineTagEnd))
                         {
                             textStart = ConstantResources.UnderlineTagBegin;
                             textEnd = ConstantResources.UnderlineTagEnd;
-                            textStyle = MarkupTextConverterHelper.TextStyle.Underline;
+                            textStyle = TextStyle.Underline;
                         }
 
                         // Same rule as in ConvertMarkUp: without IsCorrect the style tags are
                         // stripped but not rendered.
                         if (!IsCorrect)
                         {
-                            textStyle = MarkupTextConverterHelper.TextStyle.None;
+                            textStyle = TextStyle.None;
                         }
 
                         if (!string.IsNullOrWhiteSpace(textStart))
@@ -327,8 +327,8 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
 
                             if (!string.IsNullOrWhiteSpace(textStart) && compareString.Contains(textStart))
                             {
-                                htmlPlaceHolder.TextDecorations = (textStyle == MarkupTextConverterHelper.TextStyle.Underline) ? TextDecorations.Underline : null;
-                                htmlPlaceHolder.FontStyle = (textStyle == MarkupTextConverterHelper.TextStyle.Italics) ? FontStyles.Italic : FontStyles.Normal;
+                                htmlPlaceHolder.TextDecorations = (textStyle == TextStyle.Underline) ? TextDecorations.Underline : null;
+                                htmlPlaceHolder.FontStyle = (textStyle == TextStyle.Italics) ? FontStyles.Italic : FontStyles.Normal;
                             }
 
                             if (compareString.Contains(startRemoved))
@@ -424,7 +424,7 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                     string endAdded = ConstantResources.AddedTagEnd;
                     string startRemoved = ConstantResources.RemovedTagBegin;
                     string endRemoved = ConstantResources.RemovedTagEnd;
-                    MarkupTextConverterHelper.TextStyle textStyle = MarkupTextConverterHelper.TextStyle.None;
+                    TextStyle textStyle = TextStyle.None;
 
                     if (!string.IsNullOrEmpty(inputString))
                     {
@@ -432,13 +432,13 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                         {
                             textStart = ConstantResources.ItalicTagBegin;
                             textEnd = ConstantResources.ItalicTagEnd;
-                            textStyle = MarkupTextConverterHelper.TextStyle.Italics;
+                            textStyle = TextStyle.Italics;
                         }
                         else if (inputString.Contains(ConstantResources.UnderlineTagEnd))
                         {
                             textStart = ConstantResources.UnderlineTagBegin;
                             textEnd = ConstantResources.UnderlineTagEnd;
-                            textStyle = MarkupTextConverterHelper.TextStyle.Underline;
+                            textStyle = TextStyle.Underline;
                         }
 
                         // There is no IsCorrect switch here: italic or underline tags are always
@@ -494,8 +494,8 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                                     {
                                         htmlPlaceHolder = new Run();
                                         string innerCompareString = element.ToString();
-                                        htmlPlaceHolder.TextDecorations = (textStyle == MarkupTextConverterHelper.TextStyle.Underline) ? TextDecorations.Underline : null;
-                                        htmlPlaceHolder.FontStyle = (textStyle == MarkupTextConverterHelper.TextStyle.Italics) ? FontStyles.Italic : FontStyles.Normal;
+                                        htmlPlaceHolder.TextDecorations = (textStyle == TextStyle.Underline) ? TextDecorations.Underline : null;
+                                        htmlPlaceHolder.FontStyle = (textStyle == TextStyle.Italics) ? FontStyles.Italic : FontStyles.Normal;
                                         if (innerCompareString.Contains("<b>"))
                                         {
                                             htmlPlaceHolder.FontWeight = FontWeights.Bold;
@@ -574,8 +574,8 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                                         // the run looks unchanged.
                                         if (innerCompareString.Contains(textStart))
                                         {
-                                            htmlPlaceHolder.TextDecorations = (textStyle == MarkupTextConverterHelper.TextStyle.Underline) ? TextDecorations.Underline : null;
-                                            htmlPlaceHolder.FontStyle = (textStyle == MarkupTextConverterHelper.TextStyle.Italics) ? FontStyles.Italic : FontStyles.Normal;
+                                            htmlPlaceHolder.TextDecorations = (textStyle == TextStyle.Underline) ? TextDecorations.Underline : null;
+                                            htmlPlaceHolder.FontStyle = (textStyle == TextStyle.Italics) ? FontStyles.Italic : FontStyles.Normal;
                                         }
 
                                         string innerString = innerCompareString.Replace(textStart, string.Empty).Replace(textEnd, string.Empty).Replace("<b>", string.Empty).Replace("</b>", string.Empty).Replace(startAdded, string.Empty).Replace(endAdded, string.Empty);
@@ -607,8 +607,8 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
 
                             if (!string.IsNullOrWhiteSpace(textStart) && compareString.Contains(textStart))
                             {
-                                htmlPlaceHolder.TextDecorations = (textStyle == MarkupTextConverterHelper.TextStyle.Underline) ? TextDecorations.Underline : null;
-                                htmlPlaceHolder.FontStyle = (textStyle == MarkupTextConverterHelper.TextStyle.Italics) ? FontStyles.Italic : FontStyles.Normal;
+                                htmlPlaceHolder.TextDecorations = (textStyle == TextStyle.Underline) ? TextDecorations.Underline : null;
+                                htmlPlaceHolder.FontStyle = (textStyle == TextStyle.Italics) ? FontStyles.Italic : FontStyles.Normal;
                             }
 
                             if (compareString.Contains(startAdded))
@@ -698,7 +698,7 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                     string endAdded = ConstantResources.AddedTagEnd;
                     string startRemoved = ConstantResources.RemovedTagBegin;
                     string endRemoved = ConstantResources.RemovedTagEnd;
-                    MarkupTextConverterHelper.TextStyle textStyle = MarkupTextConverterHelper.TextStyle.None;
+                    TextStyle textStyle = TextStyle.None;
 
                     if (!string.IsNullOrEmpty(inputString))
                     {
@@ -706,13 +706,13 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                         {
                             textStart = ConstantResources.ItalicTagBegin;
                             textEnd = ConstantResources.ItalicTagEnd;
-                            textStyle = MarkupTextConverterHelper.TextStyle.Italics;
+                            textStyle = TextStyle.Italics;
                         }
                         else if (inputString.Contains(ConstantResources.UnderlineTagEnd))
                         {
                             textStart = ConstantResources.UnderlineTagBegin;
                             textEnd = ConstantResources.UnderlineTagEnd;
-                            textStyle = MarkupTextConverterHelper.TextStyle.Underline;
+                            textStyle = TextStyle.Underline;
                         }
 
                         if (resourceStyles == null)
@@ -759,8 +759,8 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                                     {
                                         htmlPlaceHolder = new Run();
                                         string innerCompareString = element.ToString();
-                                        htmlPlaceHolder.TextDecorations = (textStyle == MarkupTextConverterHelper.TextStyle.Underline) ? TextDecorations.Underline : null;
-                                        htmlPlaceHolder.FontStyle = (textStyle == MarkupTextConverterHelper.TextStyle.Italics) ? FontStyles.Italic : FontStyles.Normal;
+                                        htmlPlaceHolder.TextDecorations = (textStyle == TextStyle.Underline) ? TextDecorations.Underline : null;
+                                        htmlPlaceHolder.FontStyle = (textStyle == TextStyle.Italics) ? FontStyles.Italic : FontStyles.Normal;
                                         if (innerCompareString.Contains("<b>"))
                                         {
                                             htmlPlaceHolder.FontWeight = FontWeights.Bold;
@@ -824,8 +824,8 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
 
                                         if (innerCompareString.Contains(textStart))
                                         {
-                                            htmlPlaceHolder.TextDecorations = (textStyle == MarkupTextConverterHelper.TextStyle.Underline) ? TextDecorations.Underline : null;
-                                            htmlPlaceHolder.FontStyle = (textStyle == MarkupTextConverterHelper.TextStyle.Italics) ? FontStyles.Italic : FontStyles.Normal;
+                                            htmlPlaceHolder.TextDecorations = (textStyle == TextStyle.Underline) ? TextDecorations.Underline : null;
+                                            htmlPlaceHolder.FontStyle = (textStyle == TextStyle.Italics) ? FontStyles.Italic : FontStyles.Normal;
                                         }
 
                                         string innerString = innerCompareString.Replace(textStart, string.Empty).Replace(textEnd, string.Empty).Replace("<b>", string.Empty).Replace("</b>", string.Empty).Replace(startAdded, string.Empty).Replace(endAdded, string.Empty);
@@ -857,8 +857,8 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
 
                             if (!string.IsNullOrWhiteSpace(textStart) && compareString.Contains(textStart))
                             {
-                                htmlPlaceHolder.TextDecorations = (textStyle == MarkupTextConverterHelper.TextStyle.Underline) ? TextDecorations.Underline : null;
-                                htmlPlaceHolder.FontStyle = (textStyle == MarkupTextConverterHelper.TextStyle.Italics) ? FontStyles.Italic : FontStyles.Normal;
+                                htmlPlaceHolder.TextDecorations = (textStyle == TextStyle.Underline) ? TextDecorations.Underline : null;
+                                htmlPlaceHolder.FontStyle = (textStyle == TextStyle.Italics) ? FontStyles.Italic : FontStyles.Normal;
                             }
 
                             if (compareString.Contains(startAdded))
