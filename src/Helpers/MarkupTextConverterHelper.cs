@@ -921,9 +921,9 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
         /// </summary>
         /// <param name="value">Input value</param>
         /// <param name="SuggestionString">Suggestion text</param>
-        /// <param name="IsEnabed">Whether the case text is shown</param>
+        /// <param name="isEnabled">Whether the case text is shown</param>
         /// <returns>Return quote suggestion</returns>
-        public static FlowDocument ConvertQuoteSugesstion(object value, string SuggestionString, bool IsEnabed)
+        public static FlowDocument ConvertQuoteSuggestion(object value, string SuggestionString, bool isEnabled)
         {
             // The cast sits outside the try, so a value that is not a Quotation throws to the
             // caller instead of being logged.
@@ -938,9 +938,9 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                 sentence = quote.caseTextForQuote;
                 ccResult = quote.CCForQuote.ccrCaseText;
 
-                // When IsEnabed is set, the case text is shown with per-word colours; otherwise
+                // When isEnabled is set, the case text is shown with per-word colours; otherwise
                 // only SuggestionString is shown in a fixed font.
-                if (IsEnabed)
+                if (isEnabled)
                 {
                     // The sentence has to be in the document before the TextPointers below can be
                     // taken from it.
@@ -1070,7 +1070,7 @@ namespace Telbeno.Zalsatia.TaskPane.Helpers
                         next = current.GetPositionAtOffset(suggestion.lexeme.ToString().Trim().Length);
                         TextRange range = new TextRange(current, next);
 
-                        // Same forward-only search as in ConvertQuoteSugesstion. The lexemes in
+                        // Same forward-only search as in ConvertQuoteSuggestion. The lexemes in
                         // ccResult must follow the sentence order.
                         while (range.Text.Trim() != suggestion.lexeme.ToString().Trim())
                         {

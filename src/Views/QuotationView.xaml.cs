@@ -116,7 +116,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
                 if (quoteSuggestionTextBox.DataContext is QuotationViewModel)
                 {
                     QuotationViewModel vmQuote = (QuotationViewModel)quoteSuggestionTextBox.DataContext;
-                    FlowDocument quoteSuggestionDocument = MarkupTextConverterHelper.ConvertQuoteSugesstion(vmQuote.Quotation, vmQuote.SuggestionForQuote, vmQuote.IsEnabled);
+                    FlowDocument quoteSuggestionDocument = MarkupTextConverterHelper.ConvertQuoteSuggestion(vmQuote.Quotation, vmQuote.SuggestionForQuote, vmQuote.IsEnabled);
 
                     if (quoteSuggestionDocument != null)
                         quoteSuggestionTextBox.Document = quoteSuggestionDocument;
