@@ -1166,10 +1166,10 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
             new UseSuggestionAction(CheckCiteFormat).UseSuggestion(SelectedCitation.Citation, SelectedCitation.SelectedSuggestion, _SuggestRequiresRefresh, false, false);
             SelectedCitation.IsSuggestionSelected = true;
             // A stored original text marks the cite as having a suggestion applied.
-            string origianlText = checkCiteFormat.ReadOriginalTextFromWordVariable(SelectedCitation.Citation.name);
-            if (!string.IsNullOrWhiteSpace(origianlText))
+            string originalText = checkCiteFormat.ReadOriginalTextFromWordVariable(SelectedCitation.Citation.name);
+            if (!string.IsNullOrWhiteSpace(originalText))
             {
-                SelectedCitation.SetSuggestionStatus(origianlText, true);
+                SelectedCitation.SetSuggestionStatus(originalText, true);
             }
             // shouldUpdateCites is false, so document cites are not re-read before the list
             // update.
@@ -2280,7 +2280,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
             try
             {
                 Microsoft.Office.Interop.Word.Selection seln = Doc.Application.Selection;
-                bool isEndnoteSelected = false;
+                bool isFootnoteSelected = false;
                 // Footnotes in the selection are checked first, so a selection whose cites sit
                 // only in footnote text passes the check below.
                 if (seln.Footnotes.Count > 0)
@@ -2289,7 +2289,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
                     {
                         if (footnote.Range.Bookmarks.Cast<Microsoft.Office.Interop.Word.Bookmark>().Any(WordHelpers.IsAnyDocToolsBookmark))
                         {
-                            isEndnoteSelected = true;
+                            isFootnoteSelected = true;
                             break;
                         }
                     }
@@ -2301,7 +2301,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
                 {
                     throw new CheckCiteFormatException("Selection too short to contain a valid citation.");
                 }
-                else if (!(seln.Bookmarks.Cast<Microsoft.Office.Interop.Word.Bookmark>().Any(WordHelpers.IsAnyDocToolsBookmark)) && !isEndnoteSelected)
+                else if (!(seln.Bookmarks.Cast<Microsoft.Office.Interop.Word.Bookmark>().Any(WordHelpers.IsAnyDocToolsBookmark)) && !isFootnoteSelected)
                 {
                     throw new CheckCiteFormatException("No citations were found in the selected text.");
                 }
