@@ -74,7 +74,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
         public int TotalQuotation { get { return this._totalQuotation; } set { this._totalQuotation = value; this.OnPropertyChanged("TotalQuotation"); } }
         static CheckQuotesViewModel()
         {
-            CheckQuotesViewModel._isInDesignMode = BaseViewModel.IsInDesignMode();
+            _isInDesignMode = BaseViewModel.IsInDesignMode();
         }
         public CheckQuotesViewModel()
         {
@@ -515,7 +515,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
             this.SelectedQuotation.IsMarkMyText = false;
             CheckCiteFormat citeVerifier = new CheckCiteFormat(this.Doc);
             RefreshDocumentCites refreshOperation = new RefreshDocumentCites();
-            refreshOperation.Process(citeVerifier, true, (DocToolsCite)null, true);
+            refreshOperation.Process(citeVerifier, true, null, true);
             // An empty suggestion still updates the document, but it leaves the displayed citation
             // text unchanged.
             if (!string.IsNullOrEmpty(SelectedSuggestion))
