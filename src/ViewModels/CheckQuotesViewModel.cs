@@ -133,7 +133,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
                 }
             }
         }
-        private void UpdateQuotatonList()
+        private void UpdateQuotationList()
         {
             try
             {
@@ -230,9 +230,9 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
                 AddInTrace.WriteException(ex);
             }
         }
-        public void PopulateFullQuotatonList()
+        public void PopulateFullQuotationList()
         {
-            this.UpdateQuotatonList();
+            this.UpdateQuotationList();
         }
         public void GetFilteredQuotation(QuotationNarrowByDetails narrowByItem, int QuotationTypeIndex)
         {
@@ -383,7 +383,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
             {
                 return;
             }
-            this.UpdateQuotatonList();
+            this.UpdateQuotationList();
         }
         public void DoCheckQuotes(ProgressForm progressScreen, bool isNewDoc = true)
         {
