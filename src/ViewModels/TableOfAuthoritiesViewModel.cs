@@ -386,8 +386,6 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
                     UIThreadSynchronization.Dispatcher.BeginInvoke(new Action(() => PerformFormatting(progressScreen, preferencesXml)), System.Windows.Threading.DispatcherPriority.Render);
 
                     progressScreen.ShowDialog();
-
-                    bool? result = progressScreen.ScreenResult;
                 }
             }
             else
@@ -637,7 +635,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
         {
             // Exact, case-sensitive match on heading rows only. Headings that differ only by case
             // count as different.
-            return TOAEntries.Where(x => x.IsHeading && string.CompareOrdinal(x.FullText, heading) == 0).FirstOrDefault<TOAEntryViewModel>();
+            return TOAEntries.Where(x => x.IsHeading && string.CompareOrdinal(x.FullText, heading) == 0).FirstOrDefault();
         }
 
         /// <summary>
@@ -975,7 +973,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
             // entryItem is null when no cite carries the bookmark name; no entry is returned then.
             return (from toaEntry in TOAEntries
                     where entryItem != null && toaEntry.FullText == entryItem.entry_text
-                    select toaEntry).FirstOrDefault<TOAEntryViewModel>();
+                    select toaEntry).FirstOrDefault();
         }
 
         /// <summary>
@@ -1052,7 +1050,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
                 // again. When several rows share the text, the first one wins.
                 if (!string.IsNullOrEmpty(selectedFullText))
                 {
-                    SelectedTOAEntry = TOAEntries.Where(Entry => Entry.FullText == selectedFullText).FirstOrDefault<TOAEntryViewModel>();
+                    SelectedTOAEntry = TOAEntries.Where(Entry => Entry.FullText == selectedFullText).FirstOrDefault();
                     selectedFullText = string.Empty;
                 }
             }
@@ -1079,12 +1077,11 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
         /// <summary>
         /// Set page number for the selected TOA citation
         /// </summary>
-        public void SetPageNumber(string pageNo)
+        public void SetPageNumber(string pageNumber)
         {
             // An empty page string does nothing. A page other than the current one jumps to the
             // first cite on that page. Picking the current page again steps to the next cite on
             // the same page and stops at the last one without wrapping.
-            string pageNumber = pageNo;
             if (pageNumber != string.Empty)
             {
                 // Null when the selected entry is no longer in the list, in which case reading its
