@@ -361,7 +361,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
             string preferencesXml;
             // The preferences are snapshotted before the dialog opens. If formatting is not
             // applied, they are restored so that edits made in the dialog are thrown away.
-            string tocPreferencesXml = RetrievePreferences();
+            string toaPreferencesXml = RetrievePreferences();
             var formattingWindow = new ToaAdvFormattingView(_doc, OfficeWindow, Preferences);
             formattingWindow.ShowDialog();
 
@@ -390,7 +390,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
             }
             else
             {
-                Preferences.FromXml(tocPreferencesXml);
+                Preferences.FromXml(toaPreferencesXml);
             }
         }
 
@@ -745,11 +745,11 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
                 if (DirectTOA.TOA_List.Where(Entry => Entry.Item1 == SelectedTOAEntry.FullText).SelectMany(singleEntry => singleEntry.Item2).Count() == 0)
                 {
                     Instrumentation.Current.InstrumentLog(PrepareInstrumentationData(NetInsightResources.TOA, NetInsightResources.DeleteHeadingText, OfficeAppType.Word.ToString(), null, null, null, null, NetInsightResources.DeleteHeadingClicked + SelectedTOAEntry.FullText));
-                    TOA_Entry res = new TOA_Entry { entry_text = SelectedTOAEntry.FullText };
+                    TOA_Entry headingEntry = new TOA_Entry { entry_text = SelectedTOAEntry.FullText };
                     // isInstance tells DeleteTOA whether to remove only SelectedCitation or the
                     // whole entry. DeleteTOA resets it to false afterwards.
                     isInstance = false;
-                    DeleteTOA(res);
+                    DeleteTOA(headingEntry);
                 }
                 else
                 {
@@ -849,11 +849,11 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
         {
             Collection<string> entrynames = new Collection<string>();
             List<TOA_Entry> citeEntryList = new List<TOA_Entry>();
-            foreach (TOAEntryViewModel tem in SelectedTOAEntryList)
+            foreach (TOAEntryViewModel toaEntry in SelectedTOAEntryList)
             {
                 // Assigning the property also moves SelectedCitation each time. After the loop,
                 // selection is left on the last item in the list.
-                SelectedTOAEntry = tem;
+                SelectedTOAEntry = toaEntry;
                 List<TOA_Entry> matchingTOAEntryList = GetTOAEntries();
                 if (matchingTOAEntryList != null && matchingTOAEntryList.Count > 0)
                 {
@@ -863,9 +863,9 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
             }
             if (citeEntryList.Count > 0)
             {
-                var tocDeleteMessage = new TOAMultiDeleteMessage(entrynames);
-                tocDeleteMessage.ShowDialog();
-                if (tocDeleteMessage.ViewModel.IsDelete)
+                var toaDeleteMessage = new TOAMultiDeleteMessage(entrynames);
+                toaDeleteMessage.ShowDialog();
+                if (toaDeleteMessage.ViewModel.IsDelete)
                 {
                     using (ProgressForm progressScreen = new ProgressForm(DocumentOperation.UpdatingDoc, false))
                     {
@@ -888,9 +888,9 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
         {
             try
             {
-                foreach (TOA_Entry tocEntry in citeEntryList)
+                foreach (TOA_Entry toaEntry in citeEntryList)
                 {
-                    DirectTOA.DeleteEntry(tocEntry);
+                    DirectTOA.DeleteEntry(toaEntry);
                 }
                 //Update TOA Entries List
                 UpdateTOAList();
@@ -1086,12 +1086,12 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
             {
                 // Null when the selected entry is no longer in the list, in which case reading its
                 // cites below throws.
-                TOA_Entry matchingTOAEntryList = (GetTOAEntries()).FirstOrDefault();
+                TOA_Entry matchingTOAEntry = GetTOAEntries().FirstOrDefault();
                 if (SelectedCitation.page != pageNumber)
                 {
-                    if (matchingTOAEntryList.cites != null)
+                    if (matchingTOAEntry.cites != null)
                     {
-                        SelectedCitation = matchingTOAEntryList.cites.Where(singleCite => singleCite.page == pageNumber).FirstOrDefault();
+                        SelectedCitation = matchingTOAEntry.cites.Where(singleCite => singleCite.page == pageNumber).FirstOrDefault();
                         if (SelectedCitation != null)
                         {
                             WordControl.ScrollToCite(SelectedCitation);
@@ -1100,9 +1100,9 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
                 }
                 else
                 {
-                    if (matchingTOAEntryList.cites != null)
+                    if (matchingTOAEntry.cites != null)
                     {
-                        var allCitingCites = matchingTOAEntryList.cites.Where(singleCite => singleCite.page == SelectedCitation.page).ToList();
+                        var allCitingCites = matchingTOAEntry.cites.Where(singleCite => singleCite.page == SelectedCitation.page).ToList();
                         // IndexOf gives -1 if SelectedCitation is not in the filtered list, which
                         // makes the next step land on the first cite of that page.
                         int index = allCitingCites.IndexOf(SelectedCitation);
