@@ -955,10 +955,10 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
             // distinct. The result is empty for a heading row or for text no longer in the list,
             // and callers that index [0] directly throw in that case.
             return (from toaCategories in DirectTOA.TOA_List
-                    from TOAEntryList in toaCategories.Item2
+                    from toaEntry in toaCategories.Item2
                     where toaCategories.Item1 == SelectedTOAEntry.HeadingText
-                        && TOAEntryList.entry_text == SelectedTOAEntry.FullText
-                    select TOAEntryList).ToList();
+                        && toaEntry.entry_text == SelectedTOAEntry.FullText
+                    select toaEntry).ToList();
         }
 
         private TOAEntryViewModel GetTOAEntryFromBookmarkName(string bookmarkName)
@@ -1016,18 +1016,18 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
                     // Counts only entries that have text; the last-position test compares against
                     // all entries, empty ones included.
                     int entryCount = -1;
-                    foreach (var TOAEntryList in toaCategories.Item2)
+                    foreach (var toaEntry in toaCategories.Item2)
                     {
-                        if (!string.IsNullOrEmpty(TOAEntryList.entry_text))
+                        if (!string.IsNullOrEmpty(toaEntry.entry_text))
                         {
                             entryCount++;
                             TOAEntries.Add(
                                    new TOAEntryViewModel
                                    {
-                                       FullText = TOAEntryList.entry_text,
+                                       FullText = toaEntry.entry_text,
                                        HeadingText = toaCategories.Item1,
                                        IsHeading = false,
-                                       PageNumbers = GetPageNumbers(toaCategories.Item1, TOAEntryList.entry_text),
+                                       PageNumbers = GetPageNumbers(toaCategories.Item1, toaEntry.entry_text),
                                        ChkMoveChecked = false,
                                        IsMoveUpEnabled = !entryCount.Equals(0),
                                        IsMoveDownEnabled = !entryCount.Equals(toaCategories.Item2.Count - 1)
