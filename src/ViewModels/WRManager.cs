@@ -172,8 +172,6 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
                 rakeService.GoToNext();
 
                 DocumentWrapper wrapper = AddinContext.GetDocumentWrapper(doc);
-                
-                WordRakeTPManager wordRake = new WordRakeTPManager();
                 NavigationModel.InvalidateRakebuttons(wrapper);
             }
             catch (System.Exception ex)
