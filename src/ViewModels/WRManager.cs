@@ -314,17 +314,17 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
         /// <summary>
         /// Wordrake Navigation method
         /// </summary>
-        /// <param name="activeDoc">Active document</param>        
-        public void RakeSetDocumentSelectionEntry(Microsoft.Office.Interop.Word.Application activeDoc)
+        /// <param name="application">Word application</param>        
+        public void RakeSetDocumentSelectionEntry(Microsoft.Office.Interop.Word.Application application)
         {
             // The entry is looked up again when none is stored, when the selected text differs
             // from it once both are trimmed, or when the selection has moved past its start.
-            if (Current.NavigationModel.DocumentSelectionWRNavigationEntry == null || !activeDoc.Application.Selection.Text.Trim().Equals(Current.NavigationModel.DocumentSelectionWRNavigationEntry.Entry.Trim()) ||
-               activeDoc.Application.Selection.Start > Current.NavigationModel.DocumentSelectionWRNavigationEntry.Start)
+            if (Current.NavigationModel.DocumentSelectionWRNavigationEntry == null || !application.Application.Selection.Text.Trim().Equals(Current.NavigationModel.DocumentSelectionWRNavigationEntry.Entry.Trim()) ||
+               application.Application.Selection.Start > Current.NavigationModel.DocumentSelectionWRNavigationEntry.Start)
             {
                 // This takes the first entry whose text matches the selection exactly, untrimmed,
                 // and that ends at or after the selection start; it is null if none does.
-                Current.NavigationModel.DocumentSelectionWRNavigationEntry = Current.NavigationModel.WRMatches.FirstOrDefault(nvEntry => nvEntry.Entry.Equals(activeDoc.Application.Selection.Text) && nvEntry.End >= activeDoc.Application.Selection.Range.Start);
+                Current.NavigationModel.DocumentSelectionWRNavigationEntry = Current.NavigationModel.WRMatches.FirstOrDefault(nvEntry => nvEntry.Entry.Equals(application.Application.Selection.Text) && nvEntry.End >= application.Application.Selection.Range.Start);
 
                 // Flags the list for rebuilding whenever the stored entry may have changed.
                 Current.NavigationModel.IsSuggestionListRepopulationNeeded = true;
