@@ -117,7 +117,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
         {
             // Reads the shared preferences element and then writes it back whole, so the saved
             // string always carries every stored preference, not only the zoom.
-            UserPreferenceManager obj = new UserPreferenceManager();
+            UserPreferenceManager userPreferenceManager = new UserPreferenceManager();
             XElement userPreferences = Helper.Preferences.Current.UserPreferencesElement;
             // Removes only the first "cqzoom" child before adding a new one. With a single
             // existing entry this keeps exactly one, but if several were present the rest would
@@ -127,7 +127,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
             // Stored as an attribute, so a zoom of 150 serializes as <cqzoom value="150" />.
             XElement cqZoomElement = new XElement("cqzoom", new XAttribute("value", zoomValue));
             userPreferences.Add(cqZoomElement);
-            obj.SaveUserPreferenceToDb(userPreferences.ToString());
+            userPreferenceManager.SaveUserPreferenceToDb(userPreferences.ToString());
         }
                 
     }
