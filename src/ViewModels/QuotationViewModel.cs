@@ -739,11 +739,11 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
                     }
                 }
             }
-            catch (Exception ke)
+            catch (Exception ex)
             {
                 // Any failure is logged and swallowed, leaving whatever icon properties were
                 // already set.
-                AddInTrace.WriteException(ke);
+                AddInTrace.WriteException(ex);
             }
         }
 
