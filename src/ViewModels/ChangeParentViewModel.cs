@@ -382,8 +382,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
             {
                 progressForm.ViewModel.UpdateProgress("UpdatingDoc");
                 System.Windows.Forms.Application.DoEvents();
-                var vr = new ValidateReparent();
-                this.SelectedCitation.CitationText = vr.Process(this.CheckCiteFormat, this.NewParent.Citation, this.SelectedCitation.Citation);
+                this.SelectedCitation.CitationText = new ValidateReparent().Process(this.CheckCiteFormat, this.NewParent.Citation, this.SelectedCitation.Citation);
                 this.IsSubmitButtonEnabled = true;
                 this.ShowReparentedCitationIcon = Visibility.Visible;
                 progressForm.ViewModel.UpdateProgress("ProcessingDoc");
