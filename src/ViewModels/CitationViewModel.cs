@@ -198,8 +198,8 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
             }
         }
 
-        private Telbeno.Zalsatia.TaskPane.ViewModels.CitationViewModel _parentCitation = null;
-        public Telbeno.Zalsatia.TaskPane.ViewModels.CitationViewModel ParentCitation
+        private CitationViewModel _parentCitation = null;
+        public CitationViewModel ParentCitation
         {
             get => this._parentCitation;
             set
