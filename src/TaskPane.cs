@@ -139,20 +139,20 @@ namespace Telbeno.Zalsatia.TaskPane
                 if (colorCodedResultItems != null)
                 {
                     TextPointer endSelection = null;
-                    TextPointer strat = doc.ContentStart.GetPositionAtOffset(0);
+                    TextPointer start = doc.ContentStart.GetPositionAtOffset(0);
                     foreach (ColorCodedResult ccr in colorCodedResultItems)
                     {
-                        endSelection = strat.GetPositionAtOffset(ccr.lexeme.ToString().Trim().Length);
-                        TextRange tr = new TextRange(strat, endSelection);
+                        endSelection = start.GetPositionAtOffset(ccr.lexeme.ToString().Trim().Length);
+                        TextRange tr = new TextRange(start, endSelection);
                         while (tr.Text.Trim() != ccr.lexeme.ToString().Trim())
                         {
-                            strat = strat.GetPositionAtOffset(1);
-                            endSelection = strat.GetPositionAtOffset(ccr.lexeme.ToString().Trim().Length);
-                            tr = new TextRange(strat, endSelection);
+                            start = start.GetPositionAtOffset(1);
+                            endSelection = start.GetPositionAtOffset(ccr.lexeme.ToString().Trim().Length);
+                            tr = new TextRange(start, endSelection);
                         }
                         string color = GetColor(ccr.colorForWord);
                         tr.ApplyPropertyValue(TextElement.ForegroundProperty, new BrushConverter().ConvertFromString(color) as SolidColorBrush);
-                        strat = endSelection;
+                        start = endSelection;
                     }
                 }
             }
@@ -227,20 +227,20 @@ namespace Telbeno.Zalsatia.TaskPane
                     if (colorCodedResultItems != null)
                     {
                         TextPointer endSelection = null;
-                        TextPointer strat = doc.ContentStart.GetPositionAtOffset(0);
+                        TextPointer start = doc.ContentStart.GetPositionAtOffset(0);
                         foreach (ColorCodedResult ccr in colorCodedResultItems)
                         {
-                            endSelection = strat.GetPositionAtOffset(ccr.lexeme.ToString().Trim().Length);
-                            TextRange tr = new TextRange(strat, endSelection);
+                            endSelection = start.GetPositionAtOffset(ccr.lexeme.ToString().Trim().Length);
+                            TextRange tr = new TextRange(start, endSelection);
                             while (tr.Text.Trim() != ccr.lexeme.ToString().Trim())
                             {
-                                strat = strat.GetPositionAtOffset(1);
-                                endSelection = strat.GetPositionAtOffset(ccr.lexeme.ToString().Trim().Length);
-                                tr = new TextRange(strat, endSelection);
+                                start = start.GetPositionAtOffset(1);
+                                endSelection = start.GetPositionAtOffset(ccr.lexeme.ToString().Trim().Length);
+                                tr = new TextRange(start, endSelection);
                             }
                             string color = GetColor(ccr.colorForWord);
                             tr.ApplyPropertyValue(TextElement.ForegroundProperty, new BrushConverter().ConvertFromString(color) as SolidColorBrush);
-                            strat = endSelection;
+                            start = endSelection;
                         }
                     }
                 }
@@ -383,7 +383,7 @@ namespace Telbeno.Zalsatia.TaskPane
                 string styleEndString = string.Empty;
                 string styleStartString = string.Empty;
                 string beginText = string.Empty;
-                string remaingText = valString;
+                string remainingText = valString;
                 string changeTextBeginTag = ConstantResources.RemovedTagBegin;
                 string changeTextEndTag = ConstantResources.RemovedTagEnd;
                 XElement userPreference = Helper.Preferences.Current.UserPreferencesElement;
@@ -406,9 +406,9 @@ namespace Telbeno.Zalsatia.TaskPane
                         currentStyle = TextStyle.None;
 
                     if (!string.IsNullOrWhiteSpace(styleStartString))
-                        remaingText = remaingText.Replace(styleStartString, string.Empty).Replace(styleEndString, string.Empty);
-                    remaingText = remaingText.Replace("<b>", string.Empty).Replace("</b>", string.Empty).Trim();
-                    remaingText = remaingText.Replace(changeTextBeginTag, string.Empty).Replace(changeTextEndTag, string.Empty).Trim();
+                        remainingText = remainingText.Replace(styleStartString, string.Empty).Replace(styleEndString, string.Empty);
+                    remainingText = remainingText.Replace("<b>", string.Empty).Replace("</b>", string.Empty).Trim();
+                    remainingText = remainingText.Replace(changeTextBeginTag, string.Empty).Replace(changeTextEndTag, string.Empty).Trim();
 
                     if (resourceStyles == null)
                     {
@@ -445,20 +445,20 @@ namespace Telbeno.Zalsatia.TaskPane
                         temp = CommonFunctions.CorrectString(temp);
                         temp = temp.Replace(changeTextBeginTag, string.Empty).Replace(changeTextEndTag, string.Empty);
 
-                        if (remaingText[0].Equals(' '))
+                        if (remainingText[0].Equals(' '))
                         {
                             if (!temp[0].Equals(' '))
                                 temp = " " + temp;
                         }
                         myRun.Text = System.Text.RegularExpressions.Regex.Replace(temp, @"\r\n?|\n", string.Empty);
-                        if (!remaingText[0].Equals(' '))
+                        if (!remainingText[0].Equals(' '))
                             temp = temp.TrimStart();
-                        if (temp.Length > remaingText.Length)
+                        if (temp.Length > remainingText.Length)
                         {
-                            if (!remaingText[remaingText.Length - 1].Equals(' '))
+                            if (!remainingText[remainingText.Length - 1].Equals(' '))
                                 temp = temp.TrimEnd();
                         }
-                        remaingText = remaingText.Remove(0, temp.Length);
+                        remainingText = remainingText.Remove(0, temp.Length);
                         myRun.BaselineAlignment = BaselineAlignment.Center;
                         contentParagraph.Inlines.Add(myRun);
                     }
@@ -497,7 +497,7 @@ namespace Telbeno.Zalsatia.TaskPane
                 string styleEndString = string.Empty;
                 string styleStartString = string.Empty;
                 string beginText = string.Empty;
-                string remaingText = valString;
+                string remainingText = valString;
                 string changeTextEndTag = ConstantResources.AddedTagEnd;
                 string changeTextBeginTag = ConstantResources.AddedTagBegin;
                 string changeTextBeginTagRemove = ConstantResources.RemovedTagBegin;
@@ -524,9 +524,9 @@ namespace Telbeno.Zalsatia.TaskPane
                     }
 
                     if (!string.IsNullOrWhiteSpace(styleStartString))
-                        remaingText = remaingText.Replace(styleStartString, string.Empty).Replace(styleEndString, string.Empty);
-                    remaingText = remaingText.Replace("<b>", string.Empty).Replace("</b>", string.Empty).Trim();
-                    remaingText = remaingText.Replace(changeTextBeginTag, string.Empty).Replace(changeTextEndTag, string.Empty)
+                        remainingText = remainingText.Replace(styleStartString, string.Empty).Replace(styleEndString, string.Empty);
+                    remainingText = remainingText.Replace("<b>", string.Empty).Replace("</b>", string.Empty).Trim();
+                    remainingText = remainingText.Replace(changeTextBeginTag, string.Empty).Replace(changeTextEndTag, string.Empty)
                        .Replace(changeTextBeginTagRemove, string.Empty).Replace(changeTextEndTagRemove, string.Empty).Trim();
 
                     Paragraph contentParagraph = new Paragraph();
@@ -569,16 +569,16 @@ namespace Telbeno.Zalsatia.TaskPane
                                     string myModifyRun = val.Replace(styleStartString, string.Empty).Replace(styleEndString, string.Empty).Replace("<b>", string.Empty).Replace("</b>", string.Empty).Replace(changeTextBeginTag, string.Empty).Replace(changeTextEndTag, string.Empty);
                                     myModifyRun = CommonFunctions.CorrectString(myModifyRun);
                                     //Text tag is not the inner most tag or the remaining text contains the begin white space
-                                    if (remaingText[0].Equals(' '))
+                                    if (remainingText[0].Equals(' '))
                                     {
                                         if (!myModifyRun[0].Equals(' '))
                                             myModifyRun = " " + myModifyRun;
                                     }
                                     myModifyRun = System.Text.RegularExpressions.Regex.Replace(myModifyRun, @"\r\n?|\n", string.Empty);
                                     myRun.Text = myModifyRun;
-                                    if (!remaingText[0].Equals(' '))
+                                    if (!remainingText[0].Equals(' '))
                                         myModifyRun = myModifyRun.TrimStart();
-                                    remaingText = remaingText.Remove(0, myModifyRun.Length);
+                                    remainingText = remainingText.Remove(0, myModifyRun.Length);
                                     contentParagraph.Inlines.Add(myRun);
                                 }
                                 continue;
@@ -609,16 +609,16 @@ namespace Telbeno.Zalsatia.TaskPane
                                     string myModifyRun = val.Replace(styleStartString, string.Empty).Replace(styleEndString, string.Empty).Replace("<b>", string.Empty).Replace("</b>", string.Empty).Replace(changeTextBeginTag, string.Empty).Replace(changeTextEndTag, string.Empty);
                                     myModifyRun = CommonFunctions.CorrectString(myModifyRun);
                                     //Text tag is not the inner most tag or the remaining text contains the begin white space
-                                    if (remaingText[0].Equals(' '))
+                                    if (remainingText[0].Equals(' '))
                                     {
                                         if (!myModifyRun[0].Equals(' '))
                                             myModifyRun = " " + myModifyRun;
                                     }
                                     myModifyRun = System.Text.RegularExpressions.Regex.Replace(myModifyRun, @"\r\n?|\n", string.Empty);
                                     myRun.Text = myModifyRun;
-                                    if (!remaingText[0].Equals(' '))
+                                    if (!remainingText[0].Equals(' '))
                                         myModifyRun = myModifyRun.TrimStart();
-                                    remaingText = remaingText.Remove(0, myModifyRun.Length);
+                                    remainingText = remainingText.Remove(0, myModifyRun.Length);
                                     contentParagraph.Inlines.Add(myRun);
                                 }
                                 continue;
@@ -643,16 +643,16 @@ namespace Telbeno.Zalsatia.TaskPane
                         temp = CommonFunctions.CorrectString(temp);
                         temp = temp.Replace(changeTextBeginTag, string.Empty).Replace(changeTextEndTag, string.Empty).Replace(changeTextBeginTagRemove, string.Empty).Replace(changeTextEndTagRemove, string.Empty);
                         //Text tag is not the inner most tag or the remaining text contains the begin white space
-                        if (remaingText[0].Equals(' '))
+                        if (remainingText[0].Equals(' '))
                         {
                             if (!temp[0].Equals(' '))
                                 temp = " " + temp;
                         }
 
                         myRun.Text = System.Text.RegularExpressions.Regex.Replace(temp, @"\r\n?|\n", string.Empty);
-                        if (!remaingText[0].Equals(' '))
+                        if (!remainingText[0].Equals(' '))
                             temp = temp.TrimStart();
-                        remaingText = remaingText.Remove(0, temp.Length);
+                        remainingText = remainingText.Remove(0, temp.Length);
                         contentParagraph.Inlines.Add(myRun);
                     }
                     doc.Blocks.Add(contentParagraph);
