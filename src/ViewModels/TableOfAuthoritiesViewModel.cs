@@ -557,11 +557,11 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
         {
             // Runs before serializing so that a custom layout found in the document is written
             // into the XML.
-            SetCustomLayoutVisiblity(ContainsCustomLayout);
+            SetCustomLayoutVisibility(ContainsCustomLayout);
             return Preferences.ToXml();
         }
 
-        private void SetCustomLayoutVisiblity(bool customLayoutVisible)
+        private void SetCustomLayoutVisibility(bool customLayoutVisible)
         {
             // Resets to hidden first. When a custom layout exists, that layout becomes the only
             // selected option, so the mutually exclusive layout flags stay consistent.
