@@ -964,16 +964,16 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
                                     if (currentElement.Contains(formatBegin) ||
                                         currentElement.Contains("<b>"))
                                     {
-                                        string formatingBegin = (currentElement.Contains("<b>") ? "<b>" : string.Empty)
+                                        string formattingBegin = (currentElement.Contains("<b>") ? "<b>" : string.Empty)
                                             + (currentElement.Contains(formatBegin) ? formatBegin : string.Empty);
-                                        string formatingEnd = (currentElement.Contains(formatBegin) ? formatEnd : string.Empty)
+                                        string formattingEnd = (currentElement.Contains(formatBegin) ? formatEnd : string.Empty)
                                             + (currentElement.Contains("<b>") ? "</b>" : string.Empty);
                                         alteredString = XElement.Parse(currentElement).Value;
                                         if (!string.IsNullOrWhiteSpace(alteredString))
                                         {
                                             // Each entry is "plain\0formatted"; cite text holds no
                                             // '\0', so the split below gives both parts whole.
-                                            textFormat.Add(alteredString + "\0" + formatingBegin + alteredString + formatingEnd);
+                                            textFormat.Add(alteredString + "\0" + formattingBegin + alteredString + formattingEnd);
                                         }
                                     }
                                 }
