@@ -1359,7 +1359,7 @@ namespace Telbeno.Zalsatia.TaskPane.ViewModels
             PerformAutoCorrectAll();
         }
 
-        public void AutoCurrentAllExecuted()
+        public void BatchUseCurrentAllExecuted()
         {
             InstrumentationHelper.SetPerformanceParameters();
             using (ProgressForm progressScreen = new ProgressForm(DocumentOperation.CitationReportCreation, false))

@@ -95,7 +95,7 @@ namespace Telbeno.Zalsatia.TaskPane.Views
 
                 // The current citations are accepted first; the refresh afterwards works on the
                 // updated state.
-                this._viewModel.AutoCurrentAllExecuted();
+                this._viewModel.BatchUseCurrentAllExecuted();
 
                 // The dialog closes before the refresh, so the refresh runs on the caller's view
                 // while the wait cursor is still shown.
